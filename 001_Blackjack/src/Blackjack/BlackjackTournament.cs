@@ -56,6 +56,8 @@ namespace Blackjack
         /// </summary>
         public int CurrentBet => _baseBetAmount + (CurrentRound - 1) / _roundsUntilDouble;
         public int WinBonus => _winBonus;
+        /// <summary>The chips staked this round by all participants.</summary>
+        public int PotSize => AllParticipants.Sum(p => p.CurrentRoundBet);
 
         private Deck _deck;
         private bool _isProcessingAction;
