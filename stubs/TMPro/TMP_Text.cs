@@ -9,7 +9,7 @@ namespace TMPro
     public enum TextAlignmentOptions { TopLeft = 257, Center = 514 }
 
     /// <summary>A TMP text; setting a different text raises TMPro_EventManager.TEXT_CHANGED_EVENT with this object.</summary>
-    public abstract class TMP_Text : Graphic
+    public class TMP_Text : Graphic
     {
         [SerializeField] private string m_text = "";
 

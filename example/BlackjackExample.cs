@@ -1,0 +1,1 @@
+public static class BlackjackExample { public static void Run() { } }

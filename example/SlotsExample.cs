@@ -1,0 +1,1 @@
+public static class SlotsExample { public static void Run() { } }
