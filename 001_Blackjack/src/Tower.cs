@@ -133,7 +133,7 @@ public class Tower : MonoBehaviour
         Transform[] targets = new Transform[projectileCount];
 
         // First, iterate through the enemies in range and find valid targets
-        int targetIndex = 0;
+        int targetIndex = target != null ? 1 : 0; // Slot 0 is kept for the current target
         foreach (Collider2D enemyCollider in enemiesInRange)
         {
             if (targetIndex >= projectileCount) break; // Stop if we have enough targets for projectiles
@@ -146,8 +146,6 @@ public class Tower : MonoBehaviour
                 // Skip the current target; it is assigned separately
                 if (enemyCollider.transform != target)
                 {
-                    // Filling from index 0 leaves one slot for the main target; when target is
-                    // set, targets[0] is overwritten below, so one extra enemy found is dropped.
                     targets[targetIndex] = enemyCollider.transform;
                     targetIndex++;
                 }
@@ -157,8 +155,6 @@ public class Tower : MonoBehaviour
         // If the original target is set, make sure to assign it as the first target
         if (target != null)
         {
-            // With projectileCount 3 and enemies A (target), B, C, the slots end up [A, C, null]:
-            // B is replaced by A.
             targets[0] = target; // Always start with the original target
         }
 
