@@ -90,11 +90,11 @@ public class Enemy : MonoBehaviour
             // and oscillate around the waypoint.
             if (Vector2.Distance(transform.position, targetPosition) < 0.1f)
             {
-                // With five waypoints a Speedster visits indices 0, 2, 4; from the second-to-last
-                // it steps by two past the end, which ends the path.
+                // A Speedster visits 0, 2, 4 of five waypoints and 0, 2, 3 of four: it never skips the
+                // last one.
                 if (Speedster && currentWaypointIndex < waypoints.Length - 1)
                 {
-                    currentWaypointIndex += 2; // Skip every other waypoint if Speedster
+                    currentWaypointIndex = Mathf.Min(currentWaypointIndex + 2, waypoints.Length - 1); // Skip every other waypoint if Speedster
                 }
                 else
                 {
