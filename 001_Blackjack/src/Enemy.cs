@@ -264,13 +264,12 @@ public class Enemy : MonoBehaviour
         isFrozen = true;
         AssignMaterialIfNeeded();
         enemyMaterial.SetFloat("_GradBlend", 0.6f);
-        // Freeze and slow both restore originalSpeed when they end, so whichever finishes first
-        // removes the other's effect too.
+        // When one of freeze and slow ends, the speed falls back to the other's while it lasts.
         movementSpeed = 0f;
 
         yield return new WaitForSeconds(freezeDuration);
 
-        movementSpeed = originalSpeed;
+        movementSpeed = isSlowed ? originalSpeed * 0.5f : originalSpeed;
         enemyMaterial.SetFloat("_GradBlend", 0f);
         isFrozen = false;
     }
@@ -280,11 +279,11 @@ public class Enemy : MonoBehaviour
         isSlowed = true;
         AssignMaterialIfNeeded();
         enemyMaterial.SetFloat("_PinchUvAmount", 0.05f);
-        movementSpeed = originalSpeed * 0.5f;
+        movementSpeed = isFrozen ? 0f : originalSpeed * 0.5f;
 
         yield return new WaitForSeconds(slowDuration);
 
-        movementSpeed = originalSpeed;
+        movementSpeed = isFrozen ? 0f : originalSpeed;
         enemyMaterial.SetFloat("_PinchUvAmount", 0f);
         isSlowed = false;
     }
