@@ -27,6 +27,7 @@ public class SpawnManager : MonoBehaviour
     private Dictionary<int, float> nextSpawnTimes;
     private List<int> activeEnemyTypes;
     private Dictionary<int, int> enemySpawnMultiplier;
+    private float pendingSpawnInterval;
 
     void Start()
     {
@@ -35,14 +36,13 @@ public class SpawnManager : MonoBehaviour
 
     public void InvokeChangeBaseSpawnInterval(float newInterval, float delay)
     {
-        // The newInterval argument is not used; the invoked method always sets the interval to
-        // 4.5.
+        pendingSpawnInterval = newInterval;
         Invoke("ManualChangeBaseSpawnInterval", delay);
     }
 
     void ManualChangeBaseSpawnInterval()
     {
-        baseSpawnInterval = 4.5f;
+        baseSpawnInterval = pendingSpawnInterval;
         Debug.Log("Base Spawn Interval changed to: " + baseSpawnInterval);
     }
 
