@@ -85,9 +85,8 @@ public class HoverEffect : MonoBehaviour
     
     void OnMouseExit()
     {
-        // If the required object goes inactive during a hover, the exit is ignored and the sprite
-        // stays highlighted.
-        if (!isInitialized || !IsEffectAllowed())
+        // The exit always fades back; the required object only gates new highlights.
+        if (!isInitialized)
             return;
             
         SetHoverState(false);
