@@ -142,8 +142,10 @@ public class UIFillController : MonoBehaviour
     /// </summary>
     public void SetPaused(bool paused)
     {
-        // Re-enabling runs OnEnable, which resets elapsedTime to 0, so a resumed bar starts empty.
+        // Re-enabling runs OnEnable, which resets elapsedTime, so the progress is kept across it.
+        float kept = elapsedTime;
         enabled = !paused;
+        elapsedTime = kept;
     }
 
     /// <summary>
