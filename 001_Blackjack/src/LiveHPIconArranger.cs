@@ -240,10 +240,10 @@ public class LiveHPIconArranger : MonoBehaviour
             return;
         }
         
-        // Objects are spread evenly, e.g. four give 90 degrees apart; counter-clockwise steps
-        // negative angles.
+        // Objects are spread evenly, e.g. four give 90 degrees apart; clockwise steps negative
+        // angles.
         float angleStep = 360f / activeObjects.Count;
-        if (!clockwise) angleStep = -angleStep;
+        if (clockwise) angleStep = -angleStep;
         
         for (int i = 0; i < activeObjects.Count; i++)
         {
