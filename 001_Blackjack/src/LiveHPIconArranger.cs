@@ -290,9 +290,9 @@ public class LiveHPIconArranger : MonoBehaviour
         SpriteRenderer sr = obj.GetComponent<SpriteRenderer>();
         if (sr != null && sr.sprite != null)
         {
-            // Uses world-space bounds, so parent scaling changes both widths and the resulting
-            // local positions.
-            return sr.bounds.size.x;
+            // The sprite's own size times the icon's scale: the width in the units of the
+            // icon's parent, in which its local position is set, whatever that parent's scale.
+            return sr.sprite.bounds.size.x * Mathf.Abs(obj.transform.localScale.x);
         }
         // Objects without a sprite count as 1 unit wide.
         return 1f; // Default width
@@ -303,7 +303,7 @@ public class LiveHPIconArranger : MonoBehaviour
         SpriteRenderer sr = obj.GetComponent<SpriteRenderer>();
         if (sr != null && sr.sprite != null)
         {
-            return sr.bounds.size.y;
+            return sr.sprite.bounds.size.y * Mathf.Abs(obj.transform.localScale.y);
         }
         return 1f; // Default height
     }
