@@ -296,15 +296,17 @@ public class ChildrenLayoutTests
         EngineLoop.Step();
         Assert.Equal(new[] { -1.2f, 0f, 1.2f }, Xs(icons), new FloatEq());
 
+        icons[0].transform.localPosition = new Vector3(9, 9, 0);
+        EngineLoop.Step();
+        Near(new Vector3(9, 9, 0), icons[0].transform.localPosition);
+        arranger.transform.position = new Vector3(5, 0, 0);
+        EngineLoop.Step();
+        Near(new Vector3(-1.2f, 0, 0), icons[0].transform.localPosition);
+
         icons[1].SetActive(false);
         EngineLoop.Step();
         Assert.Equal(-0.6f, icons[0].transform.localPosition.x, 3);
         Assert.Equal(0.6f, icons[2].transform.localPosition.x, 3);
-
-        icons[0].transform.localPosition = new Vector3(9, 9, 0);
-        arranger.transform.position = new Vector3(5, 0, 0);
-        EngineLoop.Step();
-        Near(new Vector3(-0.6f, 0, 0), icons[0].transform.localPosition);
 
         comp.SetLayoutType(LiveHPIconArranger.LayoutType.Vertical);
         Near(new Vector3(0, 0.6f, 0), icons[0].transform.localPosition);
