@@ -46,8 +46,6 @@ namespace GameCreator.Runtime.Common
 
         internal static void ClearSlots() => Slots.Clear();
 
-        public bool HasSave(int slot) => Slots.ContainsKey(slot);
-
         public Task Save(int slot, Action callback = null)
         {
             Slots[slot] = SceneManager.GetActiveScene().buildIndex;
