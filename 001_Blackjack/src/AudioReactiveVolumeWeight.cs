@@ -61,9 +61,8 @@ public class AudioReactiveVolumeWeight : MonoBehaviour
 
         float sum = 0f;
         int start = Mathf.Clamp(lowFreqIndex, 0, sampleSize - 1);
-        // End may equal start when highFreqIndex is at or below lowFreqIndex, which makes the
-        // divisor below zero.
-        int end = Mathf.Clamp(highFreqIndex, start, sampleSize);
+        // The band holds at least bin start, so the divisor below is never zero.
+        int end = Mathf.Clamp(highFreqIndex, start + 1, sampleSize);
 
         for (int i = start; i < end; i++)
         {

@@ -145,9 +145,9 @@ public class RadioSimulator : MonoBehaviour
         }
     }
 
-    private void PlayCurrentSong(bool randomStart)
+    private void PlayCurrentSong(bool randomStart, int skipped = 0)
     {
-        // If every clip is null this recursion never finds a playable song and never ends.
+        // Null clips are skipped at most once per entry, so an all-null playlist plays nothing.
         AudioClip currentSong = songs[playOrder[currentIndex]];
 
         if (currentSong == null)
@@ -155,7 +155,7 @@ public class RadioSimulator : MonoBehaviour
             Debug.LogWarning($"[RadioSimulator] Null clip at index {playOrder[currentIndex]}");
             // Skip to next song if clip is null
             AdvanceIndex();
-            PlayCurrentSong(false);
+            if (skipped + 1 < playOrder.Count) PlayCurrentSong(false, skipped + 1);
             return;
         }
 
