@@ -86,9 +86,8 @@ public class CarInteriorShake : MonoBehaviour
 
     private void OnDisable()
     {
-        // A base of exactly zero is skipped, so an object whose base sits at the origin keeps its
-        // shaken position when disabled.
-        if (originalPosition != Vector3.zero)
+        // Disabling mid-shake always returns to the captured base, even when it is the origin.
+        if (isShaking)
         {
             transform.localPosition = originalPosition;
         }
