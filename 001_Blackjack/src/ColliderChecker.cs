@@ -40,11 +40,10 @@ public class ColliderChecker : MonoBehaviour
         {
             ContactFilter2D filter = new ContactFilter2D();
             filter.useTriggers = true; // Include trigger colliders
-            // A one-slot buffer holds only the first collider reported, so collider2 counts as
-            // touching only when it is that one.
-            Collider2D[] results = new Collider2D[1];
+            // The list takes every overlapping collider, so collider2 counts wherever it is reported.
+            System.Collections.Generic.List<Collider2D> results = new System.Collections.Generic.List<Collider2D>();
 
-            bool isTouching = collider1.Overlap(filter, results) > 0 && results[0] == collider2;
+            bool isTouching = collider1.Overlap(filter, results) > 0 && results.Contains(collider2);
 
             Debug.Log($"Collider1 touching Collider2: {isTouching}");
 
