@@ -177,4 +177,19 @@ public class CollisionTests
         Assert.True(die == null);
         Assert.True(prefab != null);
     }
+
+    [Fact]
+    public void DiceThrowSimulatorPlacesWallsInAContainerAtTheBoxWorldPosition()
+    {
+        EngineLoop.Reset();
+        var container = new GameObject("Walls");
+        var go = new GameObject("Tray");
+        go.transform.position = new Vector3(10f, 0f, 0f);
+        go.SetActive(false);
+        EngineLoop.SetField(go.AddComponent<DiceThrowSimulator>(), "wallContainer", container.transform);
+        go.SetActive(true);
+        EngineLoop.Step();
+        Assert.Equal(4, container.transform.childCount);
+        Assert.True(container.transform.Find("DiceBox_RightWall").position == new Vector3(12.05f, 0f, 0f));
+    }
 }
