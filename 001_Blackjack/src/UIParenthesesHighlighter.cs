@@ -46,10 +46,9 @@ public class UIParenthesesHighlighter : MonoBehaviour
             return;
         }
 
-        // When tags were added, the text holds the marked string, which differs from
-        // _lastSourceText. ApplyHighlight then runs again and maps it back to the source through
-        // _lastProcessedText.
-        if (_textComponent.text == _lastSourceText)
+        // Unchanged means our last output, or the source while a delayed pass is still pending;
+        // any other text (also the source set again over our output) is highlighted anew.
+        if (_textComponent.text == (_delayCoroutine != null ? _lastSourceText : _lastProcessedText))
         {
             return;
         }

@@ -82,6 +82,9 @@ public class TextTests
         text.text = "e [f] g";
         EngineLoop.Run(0.1f);
         Assert.Equal($"e {Red}[f]</color> g", text.text);
+        text.text = "e [f] g";
+        EngineLoop.Run(0.1f);
+        Assert.Equal($"e {Red}[f]</color> g", text.text);
 
         EngineLoop.SetField(highlighter, "delayHighlight", true);
         text.text = "(h) i";
