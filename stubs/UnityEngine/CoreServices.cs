@@ -33,8 +33,8 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static bool isPlaying => true;
         public static int targetFrameRate { get; set; } = -1;
-        /// <summary>A folder the host may set; by default a temp folder.</summary>
-        public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-standin-data");
+        /// <summary>A folder the host may set; by default a temp folder, created as Unity's always exists.</summary>
+        public static string persistentDataPath { get; set; } = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "unity-standin-data")).FullName;
 
         public static void OpenURL(string url) => Debug.Log($"OpenURL: {url}");
 
