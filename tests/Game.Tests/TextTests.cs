@@ -60,9 +60,9 @@ public class TextTests
         EngineLoop.SetField(highlighter, "highlightDelay", 0.1f);
 
         text.text = "(first)";
-        EngineLoop.Run(0.05f);
+        EngineLoop.Run(0.07f);
         text.text = "(second)";
-        EngineLoop.Run(0.05f);
+        EngineLoop.Run(0.07f);
         Assert.Equal("(second)", text.text);
         EngineLoop.Run(0.1f);
         Assert.Equal($"{Red}(second)</color>", text.text);
@@ -100,12 +100,12 @@ public class TextTests
     {
         EngineLoop.Reset();
         var logs = CaptureLogs();
-        var labels = new[] { "135", "120", "45", "ten" };
+        var labels = new[] { "135", "60", "45", "ten" };
         var texts = Array.ConvertAll(labels, label => Text<TextMeshProUGUI>("Duration", label));
         foreach (var text in texts) text.gameObject.AddComponent<MinutesToHoursConverter>();
         EngineLoop.Step();
 
-        Assert.Equal(new[] { "2H 15M", "2H", "45M", "ten" }, Array.ConvertAll(texts, t => t.text));
+        Assert.Equal(new[] { "2H 15M", "1H", "45M", "ten" }, Array.ConvertAll(texts, t => t.text));
         Assert.Contains((LogType.Warning, "Could not parse 'ten' as a number on GameObject: Duration"), logs);
     }
 
