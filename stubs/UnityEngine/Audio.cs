@@ -157,9 +157,10 @@ namespace UnityEngine
             if (m_Playing) m_Paused = false;
         }
 
-        /// <summary>Fires and forgets: nothing is kept and isPlaying is not changed.</summary>
+        /// <summary>Fires and forgets: nothing is kept and isPlaying is not changed; the host hears it through EngineLoop.OneShotPlayed.</summary>
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {
+            EngineLoop.RaiseOneShot(clip);
         }
 
         private void OnEnable()
@@ -286,6 +287,11 @@ namespace UnityEngine
 
     public static partial class EngineLoop
     {
+        /// <summary>The host's ear: raised with the clip of every AudioSource.PlayOneShot.</summary>
+        public static event Action<AudioClip> OneShotPlayed;
+
+        internal static void RaiseOneShot(AudioClip clip) => OneShotPlayed?.Invoke(clip);
+
         static partial void StepAudio(float deltaTime)
         {
             foreach (AudioSource source in FindAll<AudioSource>())
@@ -296,6 +302,7 @@ namespace UnityEngine
         {
             AudioListener.volume = 1f;
             AudioListener.pause = false;
+            OneShotPlayed = null;
         }
     }
 }
