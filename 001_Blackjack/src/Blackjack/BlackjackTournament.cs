@@ -110,6 +110,7 @@ namespace Blackjack
 
         public void StartTournament()
         {
+            Awake(); // A restart hides the previous tournament's win or lose object
             CurrentRound = 0;
             NPCs.Clear();
             AllParticipants.Clear();
@@ -179,7 +180,7 @@ namespace Blackjack
             // Double the bet (for this split hand or main hand)
             int additionalBet = Player.CurrentRoundBet;
             Player.Chips -= additionalBet;
-            Player.CurrentRoundBet += additionalBet;
+            if (!Player.HasSplit) Player.CurrentRoundBet += additionalBet; // Split: SplitHandDoubled
 
             // Mark which hand was doubled
             if (Player.HasSplit)
@@ -245,6 +246,7 @@ namespace Blackjack
             // Return half the bet to chips
             int returnAmount = Player.CurrentRoundBet / 2;
             Player.Chips += returnAmount;
+            Player.CurrentRoundBet = 0; // Settled: the stake is no longer on the table
 
             Player.HasSurrendered = true;
             Player.HasActedThisRound = true;
@@ -728,7 +730,8 @@ namespace Blackjack
             foreach (var p in GetActiveParticipants())
             {
                 // Surrendered players are skipped, so their refund at surrender time is their
-                // whole settlement for the round.
+                // whole settlement for the round; one it left at 0 chips is still eliminated.
+                if (p.HasSurrendered && p.Chips <= 0) newlyEliminated.Add(p);
                 if (p.HasSurrendered)
                     continue; // Already resolved when they surrendered
 
@@ -736,6 +739,7 @@ namespace Blackjack
                 if (p == Player && p.HasSplit)
                 {
                     int totalChipChange = 0;
+                    int totalStaked = 0;
                     // Each split hand is resolved on the single CurrentRoundBet, although
                     // PlayerSplit took a second stake of the same size from chips.
                     int baseBet = p.CurrentRoundBet;
@@ -744,23 +748,23 @@ namespace Blackjack
                     {
                         Hand hand = p.SplitHands[i];
                         // A doubled split hand carries twice the base bet, so its payout and push
-                        // refund are doubled too. CurrentRoundBet is not raised for split doubles
-                        // because PlayerDouble adds to it, so baseBet here can already include an
-                        // earlier double.
+                        // refund are doubled too. PlayerDouble does not raise CurrentRoundBet for
+                        // split doubles, so baseBet is the base bet.
                         int effectiveBet = p.SplitHandDoubled[i] ? baseBet * 2 : baseBet;
 
                         RoundOutcome outcome = ResolveHand(hand, dealerValue, dealerBusted, dealerBlackjack, effectiveBet, out int chipChange);
                         p.SplitOutcomes[i] = outcome;
                         totalChipChange += chipChange;
+                        totalStaked += effectiveBet;
                     }
 
                     p.Chips += totalChipChange;
                     p.LastOutcome = GetBestOutcome(p.SplitOutcomes);
                     OnParticipantRoundResult?.Invoke(p, p.LastOutcome);
 
-                    if (totalChipChange > 0)
+                    if (totalChipChange > totalStaked)
                         _audio?.PlayChipsWin();
-                    else if (totalChipChange < 0)
+                    else if (totalChipChange < totalStaked)
                         _audio?.PlayChipsLose();
                     else
                         _audio?.PlayPush();
@@ -810,6 +814,9 @@ namespace Blackjack
                 _audio?.PlayEliminated();
                 OnParticipantEliminated?.Invoke(p);
             }
+
+            // Settled: the stakes are paid out or lost, so chips alone are what each one holds
+            foreach (var p in AllParticipants) p.CurrentRoundBet = 0;
 
             OnRoundEnd?.Invoke();
             yield return new WaitForSeconds(_resolveDelay);
@@ -938,6 +945,7 @@ namespace Blackjack
                     {
                         p.Chips += bet + _winBonus; // Win back bet + bonus chip
                     }
+                    p.CurrentRoundBet = 0; // Settled
                     // Losing = nothing more lost (bet already deducted)
 
                     // Check if this participant is now busted

@@ -631,9 +631,8 @@ namespace Blackjack
             bool canSplit = _game.CanPlayerSplit();
             bool canSurrender = _game.CanPlayerSurrender();
 
-            // The start button is hidden on every state change and never shown again by this
-            // class.
-            _startButton.gameObject.SetActive(false);
+            // The start button is shown only once the tournament is over, for a restart.
+            _startButton.gameObject.SetActive(_game.State == TournamentState.GameOver);
             _hitButton.gameObject.SetActive(isPlayerTurn && canHit);
             _standButton.gameObject.SetActive(isPlayerTurn && canStand);
             if (_doubleButton != null) _doubleButton.gameObject.SetActive(isPlayerTurn && canDouble);

@@ -77,10 +77,9 @@ namespace Blackjack
                 {
                     // It's soft if value could be counted with an ace as 11
                     int hardValue = Cards.Sum(c => c.Value);
-                    // After reduction TrueValue is below the raw sum only while an ace was cut
-                    // down, so this is true when the total went through the reduction. For A, 6
-                    // the two totals are equal and this returns false.
-                    return hardValue != TrueValue;
+                    // Each reduction cuts one ace to 1, so the hand is soft while fewer aces were
+                    // cut than it holds: A, 6 and A, A, 9 are soft, A, 6, 9 is hard.
+                    return hardValue - TrueValue < 10 * Cards.Count(c => c.Rank == Rank.Ace);
                 }
                 return false;
             }
