@@ -130,7 +130,7 @@ public class BlackjackTests
     static void SeedDeck(BlackjackTournament g, int seed)
     {
         var rng = new System.Random(seed);
-        var order = DeckCards(g).OrderBy(_ => rng.Next()).ToList();
+        var order = DeckCards(g).OrderBy(c => c.Suit).ThenBy(c => c.Rank).OrderBy(_ => rng.Next()).ToList();
         DeckCards(g).Clear();
         DeckCards(g).AddRange(order);
     }
@@ -207,13 +207,16 @@ public class BlackjackTests
         g.OnParticipantEliminated += p => eliminated.Add(p.Name);
         RunUntil(() => g.State == TournamentState.Betting);
         SeedDeck(g, 3);
+        bool allIn = false;
         while (g.State != TournamentState.GameOver && Time.time < 300f)
         {
             EngineLoop.Step();
+            allIn |= g.State == TournamentState.PlayerTurn && g.AllParticipants.Any(p => p.IsAllIn && p.Chips == 0 && p.CurrentRoundBet < g.CurrentBet);
             if (g.State == TournamentState.PlayerTurn && t.Stand.gameObject.activeSelf) Click(t.Stand);
         }
         Assert.Equal(TournamentState.GameOver, g.State);
         Assert.Equal(Enumerable.Range(2, bets.Count), bets);
+        Assert.True(allIn);
         var winner = g.AllParticipants.Single(p => p.Name == t.Winner.text);
         Assert.True(eliminated.Count >= 2);
         Assert.Equal(winner.Name, t.Winner.text);
