@@ -257,6 +257,7 @@ namespace SlotMachineMinigame
         private IEnumerator SpinSequence(int cost)
         {
             isSpinning = true;
+            bool freeSpin = freeSpinsRemaining > 0;
             totalWinThisSpin = 0;
             currentWins.Clear();
             // Leaving is blocked until the spin settles, so the player cannot exit between
@@ -267,11 +268,9 @@ namespace SlotMachineMinigame
             PlayerBalanceInternal -= cost;
             
             // Use free spin
-            if (freeSpinsRemaining > 0)
+            if (freeSpin)
             {
-                // The free spin is consumed up front. This spin's own win multiplier therefore
-                // depends on spins still remaining after it, so the last free spin pays
-                // unmultiplied.
+                // The free spin is consumed up front; freeSpin keeps this spin's own multiplier.
                 freeSpinsRemaining--;
                 UpdateFreeSpinsUI();
             }
@@ -355,7 +354,7 @@ namespace SlotMachineMinigame
             if (totalWinThisSpin > 0)
             {
                 // Apply free spin multiplier
-                if (freeSpinsRemaining > 0)
+                if (freeSpin)
                     totalWinThisSpin *= freeSpinsMultiplier;
 
                 PlayerBalanceInternal += totalWinThisSpin;

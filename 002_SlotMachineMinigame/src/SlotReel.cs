@@ -358,6 +358,7 @@ namespace SlotMachineMinigame
                 symbol.transform.localPosition = new Vector3(0, yPos, 0);
                 symbol.SetBlur(false, null);
             }
+            SetResult(GetPlannedStopSymbols());
         }
 
         private IEnumerator StopBounce()
@@ -456,7 +457,10 @@ namespace SlotMachineMinigame
             // Skip top-most buffer symbol
             int idx = row + 1;
             if (idx < activeSymbols.Count && activeSymbols[idx] != null)
+            {
                 activeSymbols[idx].SetMaterial(mat);
+                activeSymbols[idx].SetHighlight(highlightColor, highlightPulseSpeed);
+            }
         }
 
         public void ClearHighlights(Material defaultMat)

@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SlotMachineMinigame;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class SlotMachineTests
+{
+    // The machine as a scene holds it: five reels of three rows (fast, so a spin settles in about a
+    // second), five lines (three rows, two V shapes), texts, the leave button and the UI's buttons.
+    internal class Rig
+    {
+        public SlotMachine M; public SlotMachineUI UI; public SlotReel[] Reels; public GameObject Root;
+        public TMP_Text Balance, Bet, Win, FreeLeft; public GameObject FreePanel; public GameObject[] LineObjs;
+        public Button SpinB, Up, Down, Max, Auto, Leave;
+    }
+
+    internal static SymbolDefinition Sym(string id, int weight, bool wild = false, bool scatter = false, bool bonus = false)
+    {
+        var s = ScriptableObject.CreateInstance<SymbolDefinition>();
+        s.symbolId = id; s.reelWeight = weight; s.isWild = wild; s.isScatter = scatter; s.isBonus = bonus;
+        s.sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f), 100f);
+        return s;
+    }
+
+    internal static T Make<T>(string name, Transform parent) where T : Component
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent);
+        return go.AddComponent<T>();
+    }
+
+    // A scene gives every serialized UnityEvent an empty event.
+    internal static void Events(object o)
+    {
+        foreach (var f in o.GetType().GetFields().Where(f => f.FieldType.Namespace == "UnityEngine.Events" && f.GetValue(o) == null))
+            f.SetValue(o, Activator.CreateInstance(f.FieldType));
+    }
+
+    internal static Rig Build(int balance, int seed, params SymbolDefinition[] symbols)
+    {
+        EngineLoop.Reset();
+        UnityEngine.Random.InitState(seed);
+        var r = new Rig();
+        var db = ScriptableObject.CreateInstance<SymbolDatabase>();
+        EngineLoop.SetField(db, "symbols", symbols.ToList());
+        r.Root = new GameObject("Slots");
+        r.Root.SetActive(false);
+        var t = r.Root.transform;
+        r.Reels = Enumerable.Range(0, 5).Select(i =>
+        {
+            var reel = Make<SlotReel>("Reel" + i, t);
+            EngineLoop.SetField(reel, "spinDeceleration", 1000f);
+            EngineLoop.SetField(reel, "stopBounceDuration", 0.05f);
+            return reel;
+        }).ToArray();
+        r.Balance = Make<TextMeshProUGUI>("Balance", t); r.Balance.text = balance.ToString();
+        r.Bet = Make<TextMeshProUGUI>("Bet", t); r.Win = Make<TextMeshProUGUI>("Win", t);
+        r.FreePanel = new GameObject("FreeSpinsPanel"); r.FreePanel.transform.SetParent(t);
+        r.FreeLeft = Make<TextMeshProUGUI>("FreeLeft", r.FreePanel.transform);
+        r.LineObjs = Enumerable.Range(0, 5).Select(i => { var g = new GameObject("Line" + i); g.transform.SetParent(t); return g; }).ToArray();
+        r.SpinB = Make<Button>("Spin", t); r.Up = Make<Button>("BetUp", t); r.Down = Make<Button>("BetDown", t);
+        r.Max = Make<Button>("Max", t); r.Auto = Make<Button>("Auto", t); r.Leave = Make<Button>("Leave", t);
+        var lines = new[] { new[] { 0, 0, 0, 0, 0 }, new[] { 1, 1, 1, 1, 1 }, new[] { 2, 2, 2, 2, 2 }, new[] { 0, 1, 2, 1, 0 }, new[] { 2, 1, 0, 1, 2 } }
+            .Select((p, i) => { var l = ScriptableObject.CreateInstance<WinLine>(); l.positions = p; l.lineNumber = i + 1; return l; }).ToArray();
+        r.M = r.Root.AddComponent<SlotMachine>();
+        Events(r.M);
+        foreach (var (f, v) in new (string, object)[] {
+            ("reels", r.Reels), ("symbolDatabase", db), ("balanceText", r.Balance), ("betText", r.Bet), ("winText", r.Win),
+            ("winLines", lines), ("winLineDisplayObjects", r.LineObjs), ("reelStopDelay", 0f), ("winCelebrationDelay", 0f),
+            ("autoSpinDelay", 0.2f), ("freeSpinsAwarded", 2), ("freeSpinsPanel", r.FreePanel), ("freeSpinsRemainingText", r.FreeLeft),
+            ("leaveButton", r.Leave), ("winningSymbolMaterial", new Material((Shader)null) { name = "Win" }) })
+            EngineLoop.SetField(r.M, f, v);
+        r.UI = r.Root.AddComponent<SlotMachineUI>();
+        foreach (var (f, v) in new (string, object)[] { ("slotMachine", r.M), ("spinButton", r.SpinB), ("increaseBetButton", r.Up),
+            ("decreaseBetButton", r.Down), ("maxBetButton", r.Max), ("autoSpinButton", r.Auto) })
+            EngineLoop.SetField(r.UI, f, v);
+        r.Root.SetActive(true);
+        EngineLoop.Step();
+        return r;
+    }
+
+    internal static void Click(Button b) => b.OnPointerClick(new PointerEventData(null));
+
+    internal static void RunUntil(Func<bool> done, float maxSeconds = 10f)
+    {
+        for (float end = Time.time + maxSeconds; !done() && Time.time < end;) EngineLoop.Step();
+    }
+
+    internal static SymbolDefinition[][] Grid(Rig r) => r.Reels.Select(x => x.GetVisibleSymbols()).ToArray();
+
+    // The rule as the issue states it: the first non-wild symbol sets the match, the run counts
+    // from the left, wilds count and multiply the pay by the wild multiplier each.
+    static int LineWin(SymbolDefinition[] s, int bet)
+    {
+        var m = s.FirstOrDefault(x => !x.isWild);
+        if (m == null) return 0;
+        int n = s.TakeWhile(x => x.isWild || x == m).Count(), w = s.Take(n).Count(x => x.isWild);
+        return n >= m.minMatchCount ? m.GetPayout(n) * bet * (int)Math.Pow(2, w) : 0;
+    }
+
+    static int ExpectedWin(Rig r, int bet)
+    {
+        var g = Grid(r);
+        var lines = new[] { new[] { 0, 0, 0, 0, 0 }, new[] { 1, 1, 1, 1, 1 }, new[] { 2, 2, 2, 2, 2 }, new[] { 0, 1, 2, 1, 0 }, new[] { 2, 1, 0, 1, 2 } };
+        int win = lines.Sum(p => LineWin(p.Select((row, reel) => g[reel][row]).ToArray(), bet));
+        foreach (var sc in g.SelectMany(x => x).Where(x => x.isScatter).GroupBy(x => x))
+            if (sc.Count() >= sc.Key.minMatchCount) win += sc.Key.GetPayout(sc.Count()) * bet;
+        return win;
+    }
+
+    [Fact]
+    public void RiggedSpinStopsEveryReelOnItsPlannedSymbolsWithReelOneDifferentFromReelZero()
+    {
+        var r = Build(100, 7, Sym("A", 4), Sym("B", 4), Sym("C", 4));
+        EngineLoop.SetField(r.M, "noWinChance", 1f);
+        for (int spin = 0; spin < 3; spin++)
+        {
+            Click(r.SpinB);
+            RunUntil(() => !r.M.IsSpinning);
+            foreach (var reel in r.Reels)
+                Assert.Equal(reel.GetPlannedStopSymbols(), reel.GetVisibleSymbols());
+            var g = Grid(r);
+            for (int row = 0; row < 3; row++) Assert.NotEqual(g[0][row], g[1][row]);
+        }
+    }
+
+    [Fact]
+    public void FreeSpinWinsAreMultipliedExactlyWhenTheSpinWasFree()
+    {
+        var r = Build(100, 3, Sym("A", 8), Sym("B", 8), Sym("S", 3, scatter: true));
+        var log = new List<(bool free, int delta, int expected, int left)>();
+        int before = 0, start = 0; bool free = false;
+        r.M.OnSpinStarted.AddListener(() => { free = before > 0; start = r.M.PlayerBalance; });
+        r.M.OnSpinEnded.AddListener(() => { before = r.M.FreeSpinsRemaining; log.Add((free, r.M.PlayerBalance - start, ExpectedWin(r, 1), before)); });
+        RunUntil(() => { if (!r.M.IsSpinning && before == 0) Click(r.SpinB); return log.Any(e => e.left > 0); }, 30f);
+        RunUntil(() => !r.M.IsSpinning && r.M.FreeSpinsRemaining == 0, 30f);
+        foreach (var e in log) Assert.Equal(e.expected * (e.free ? 2 : 1), e.delta);
+        Assert.Contains(log, e => !e.free && e.left > 0 && e.expected > 0);
+        Assert.Contains(log, e => e.free && e.left == 0 && e.expected > 0);
+    }
+
+    static SpriteRenderer At(SlotReel reel, int row) =>
+        reel.GetComponentsInChildren<SlotSymbol>().OrderByDescending(s => s.transform.localPosition.y).ElementAt(row + 1).GetComponent<SpriteRenderer>();
+
+    [Fact]
+    public void WinLinesShowInTurnWithTheirSymbolsPulsingInTheHighlightColourUntilCleared()
+    {
+        var r = Build(100, 1, Sym("A", 1));
+        Click(r.SpinB);
+        RunUntil(() => !r.M.IsSpinning);
+        EngineLoop.Run(0.3f);
+        Assert.Equal(new[] { true, false, false, false, false }, r.LineObjs.Select(o => o.activeSelf));
+        var lit = r.Reels.Select(x => At(x, 0)).ToArray();
+        Color first = lit[0].color;
+        Assert.All(lit, s => { Assert.NotEqual(Color.white, s.color); Assert.True(s.color.r == 1f && s.color.b < 1f); Assert.Equal("Win", s.sharedMaterial.name); });
+        Assert.All(r.Reels, x => Assert.Equal(Color.white, At(x, 1).color));
+        EngineLoop.Run(0.3f);
+        Assert.NotEqual(first, lit[0].color);
+        EngineLoop.Run(1.2f);
+        Assert.Equal(new[] { false, true, false, false, false }, r.LineObjs.Select(o => o.activeSelf));
+        Assert.All(r.Reels, x => { Assert.Equal(Color.white, At(x, 0).color); Assert.NotEqual(Color.white, At(x, 1).color); });
+        Click(r.SpinB);
+        Assert.All(r.LineObjs, o => Assert.False(o.activeSelf));
+        Assert.All(r.Reels.SelectMany(x => x.GetComponentsInChildren<SpriteRenderer>()), s => Assert.Equal(Color.white, s.color));
+    }
+}
