@@ -41,7 +41,7 @@ public class SlotMachineTests
             f.SetValue(o, Activator.CreateInstance(f.FieldType));
     }
 
-    internal static Rig Build(int balance, int seed, params SymbolDefinition[] symbols)
+    internal static Rig Build(int balance, int seed, Action<Rig> scene, params SymbolDefinition[] symbols)
     {
         EngineLoop.Reset();
         UnityEngine.Random.InitState(seed);
@@ -79,6 +79,7 @@ public class SlotMachineTests
         foreach (var (f, v) in new (string, object)[] { ("slotMachine", r.M), ("spinButton", r.SpinB), ("increaseBetButton", r.Up),
             ("decreaseBetButton", r.Down), ("maxBetButton", r.Max), ("autoSpinButton", r.Auto) })
             EngineLoop.SetField(r.UI, f, v);
+        scene?.Invoke(r);
         r.Root.SetActive(true);
         EngineLoop.Step();
         return r;
@@ -86,9 +87,11 @@ public class SlotMachineTests
 
     internal static void Click(Button b) => b.OnPointerClick(new PointerEventData(null));
 
+    // Then one frame more: the UI polls the machine in Update, so it shows a settled spin a frame later.
     internal static void RunUntil(Func<bool> done, float maxSeconds = 10f)
     {
         for (float end = Time.time + maxSeconds; !done() && Time.time < end;) EngineLoop.Step();
+        EngineLoop.Step();
     }
 
     internal static SymbolDefinition[][] Grid(Rig r) => r.Reels.Select(x => x.GetVisibleSymbols()).ToArray();
@@ -116,7 +119,7 @@ public class SlotMachineTests
     [Fact]
     public void RiggedSpinStopsEveryReelOnItsPlannedSymbolsWithReelOneDifferentFromReelZero()
     {
-        var r = Build(100, 7, Sym("A", 4), Sym("B", 4), Sym("C", 4));
+        var r = Build(100, 7, null, Sym("A", 4), Sym("B", 4), Sym("C", 4));
         EngineLoop.SetField(r.M, "noWinChance", 1f);
         for (int spin = 0; spin < 3; spin++)
         {
@@ -132,7 +135,7 @@ public class SlotMachineTests
     [Fact]
     public void FreeSpinWinsAreMultipliedExactlyWhenTheSpinWasFree()
     {
-        var r = Build(100, 3, Sym("A", 8), Sym("B", 8), Sym("S", 3, scatter: true));
+        var r = Build(100, 3, null, Sym("A", 8), Sym("B", 8), Sym("S", 3, scatter: true));
         var log = new List<(bool free, int delta, int expected, int left)>();
         int before = 0, start = 0; bool free = false;
         r.M.OnSpinStarted.AddListener(() => { free = before > 0; start = r.M.PlayerBalance; });
@@ -150,7 +153,7 @@ public class SlotMachineTests
     [Fact]
     public void WinLinesShowInTurnWithTheirSymbolsPulsingInTheHighlightColourUntilCleared()
     {
-        var r = Build(100, 1, Sym("A", 1));
+        var r = Build(100, 1, null, Sym("A", 1));
         Click(r.SpinB);
         RunUntil(() => !r.M.IsSpinning);
         EngineLoop.Run(0.3f);
@@ -167,5 +170,140 @@ public class SlotMachineTests
         Click(r.SpinB);
         Assert.All(r.LineObjs, o => Assert.False(o.activeSelf));
         Assert.All(r.Reels.SelectMany(x => x.GetComponentsInChildren<SpriteRenderer>()), s => Assert.Equal(Color.white, s.color));
+    }
+
+    [Fact]
+    public void SpinButtonChargesTheBetStartsReelsTogetherStopsThemLeftToRightAndPaysLinesWithWilds()
+    {
+        var r = Build(100, 1, null, Sym("A", 4), Sym("B", 4), Sym("W", 3, wild: true));
+        bool wildWin = false;
+        for (int spin = 0; spin < 3; spin++)
+        {
+            int before = r.M.PlayerBalance;
+            Click(r.SpinB);
+            Assert.True(r.Reels.All(x => x.IsSpinning));
+            Assert.Equal((before - 1).ToString(), r.Balance.text);
+            Assert.False(r.M.CanLeave());
+            Assert.False(r.Leave.interactable);
+            var stops = new int[5];
+            RunUntil(() => { for (int i = 0; i < 5; i++) if (stops[i] == 0 && !r.Reels[i].IsSpinning) stops[i] = Time.frameCount; return !r.M.IsSpinning; });
+            for (int i = 1; i < 5; i++) Assert.True(stops[i] > stops[i - 1]);
+            int win = ExpectedWin(r, 1);
+            Assert.Equal(before - 1 + win, r.M.PlayerBalance);
+            Assert.Equal(win > 0 ? $"WIN: ${win}" : "", r.Win.text);
+            Assert.True(r.M.CanLeave() && r.Leave.interactable);
+            wildWin |= win > 0 && Grid(r).Any(g => g.Any(x => x.isWild));
+        }
+        Assert.True(wildWin);
+    }
+
+    [Fact]
+    public void BetButtonsSpaceKeyRefusalAutoSpinCreditsAndCashOut()
+    {
+        var r = Build(3, 2, null, Sym("A", 4), Sym("B", 4), Sym("C", 4), Sym("D", 4));
+        var logs = new List<string>();
+        Application.logMessageReceived += (m, st, t) => logs.Add(m);
+        int ended = 0;
+        r.M.OnSpinEnded.AddListener(() => ended++);
+        Click(r.Down); Assert.Equal("Bet: $1", r.Bet.text);
+        Click(r.Up); Click(r.Up); Assert.Equal("Bet: $10", r.Bet.text);
+        Click(r.Max); Click(r.Up); Assert.Equal("Bet: $100", r.Bet.text);
+        EngineLoop.Step();
+        Assert.False(r.SpinB.interactable);
+        Input.SetKey(KeyCode.Space, true); EngineLoop.Step(); Input.SetKey(KeyCode.Space, false);
+        Assert.False(r.M.IsSpinning);
+        Assert.Contains("[SlotMachine] Not enough balance to spin!", logs);
+        Assert.Equal("3", r.Balance.text);
+        int changed = 0;
+        r.M.OnBalanceChanged.AddListener(() => changed++);
+        r.M.AddCredits(997);
+        Assert.Equal(("1000", 1), (r.Balance.text, changed));
+        Input.SetKey(KeyCode.Space, true); EngineLoop.Step(); Input.SetKey(KeyCode.Space, false);
+        Assert.True(r.M.IsSpinning);
+        EngineLoop.Step();
+        Assert.False(r.Up.interactable);
+        r.M.DecreaseBet();
+        Assert.Equal(100, r.M.CurrentBet);
+        RunUntil(() => !r.M.IsSpinning);
+        Click(r.Auto);
+        Assert.True(r.M.AutoSpinEnabled && r.M.IsSpinning);
+        RunUntil(() => ended == 3);
+        Click(r.Auto);
+        RunUntil(() => !r.M.IsSpinning);
+        EngineLoop.Run(1f);
+        Assert.Equal(3, ended);
+        Assert.False(r.M.IsSpinning);
+        int balance = r.M.PlayerBalance;
+        Assert.Equal(balance, r.M.CashOut());
+        Assert.Equal("0", r.Balance.text);
+    }
+
+    [Fact]
+    public void BonusSymbolsStartTheBonusGameOnlyWithAPersistentListenerAndBlockSpinsUntilItEnds()
+    {
+        var r = Build(100, 1, null, Sym("X", 1, bonus: true));
+        Click(r.SpinB);
+        RunUntil(() => !r.M.IsSpinning);
+        Assert.False(r.M.InBonusGame);
+        int started = 0;
+        r.M.OnBonusGameTriggered.AddPersistentListener(() => started++);
+        Click(r.SpinB);
+        RunUntil(() => !r.M.IsSpinning);
+        Assert.True(r.M.InBonusGame);
+        Assert.Equal(1, started);
+        int balance = r.M.PlayerBalance;
+        r.M.Spin();
+        Assert.False(r.M.IsSpinning);
+        r.M.EndBonusGame();
+        r.M.Spin();
+        Assert.True(r.M.IsSpinning);
+        Assert.Equal(balance - 1, r.M.PlayerBalance);
+    }
+
+    [Fact]
+    public void WinTiersByMultipleOfBetRaiseEventsAndTheUIShowsBigWinsShakesAndRestores()
+    {
+        var a = Sym("A", 1);
+        GameObject panel = null;
+        Transform shake = null;
+        TMP_Text bigText = null, spinLabel = null, autoLabel = null;
+        var r = Build(1000, 1, rig =>
+        {
+            panel = new GameObject("BigWin");
+            bigText = Make<TextMeshProUGUI>("BigWinText", panel.transform);
+            shake = new GameObject("Frame").transform;
+            shake.localPosition = new Vector3(3, 4, 0);
+            spinLabel = Make<TextMeshProUGUI>("SpinLabel", rig.SpinB.transform);
+            autoLabel = Make<TextMeshProUGUI>("AutoLabel", rig.Auto.transform);
+            foreach (var (f, v) in new (string, object)[] { ("bigWinPanel", panel), ("bigWinText", bigText), ("shakeTarget", shake),
+                ("spinButtonText", spinLabel), ("autoSpinButtonText", autoLabel), ("winParticles", Make<ParticleSystem>("P", rig.Root.transform)) })
+                EngineLoop.SetField(rig.UI, f, v);
+        }, a);
+        Assert.False(panel.activeSelf);
+        var events = new List<string>();
+        r.M.OnWin.AddListener(x => events.Add("win " + x));
+        r.M.OnBigWin.AddListener(x => events.Add("big " + x));
+        r.M.OnJackpot.AddListener(x => events.Add("jackpot " + x));
+        foreach (int pay in new[] { 1, 2, 10 })
+        {
+            a.payout5 = pay;
+            Click(r.SpinB);
+            EngineLoop.Step();
+            Assert.Equal("SPINNING...", spinLabel.text);
+            RunUntil(() => !r.M.IsSpinning);
+            Assert.Equal("SPIN", spinLabel.text);
+            if (pay == 1) { Assert.False(panel.activeSelf); continue; }
+            Assert.True(panel.activeSelf);
+            Assert.Equal(pay == 2 ? "BIG WIN!\n$10" : "🎰 JACKPOT! 🎰\n$50", bigText.text);
+            Assert.NotEqual(new Vector3(3, 4, 0), shake.localPosition);
+            EngineLoop.Run(0.7f);
+            Assert.Equal(new Vector3(3, 4, 0), shake.localPosition);
+            EngineLoop.Run(2.5f);
+            Assert.False(panel.activeSelf);
+        }
+        Assert.Equal(new[] { "win 5", "big 10", "jackpot 50" }, events);
+        Click(r.Auto);
+        EngineLoop.Step();
+        Assert.Equal("STOP AUTO", autoLabel.text);
     }
 }
