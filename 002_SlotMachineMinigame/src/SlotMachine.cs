@@ -268,7 +268,7 @@ namespace SlotMachineMinigame
             PlayerBalanceInternal -= cost;
             
             // Use free spin
-            if (freeSpin)
+            if (freeSpinsRemaining > 0)
             {
                 // The free spin is consumed up front; freeSpin keeps this spin's own multiplier.
                 freeSpinsRemaining--;

@@ -75,7 +75,7 @@ public class SlotPartsTests
             EngineLoop.Run(1.6f);
             Assert.Equal(coins, vfx.GetComponentsInChildren<SpriteRenderer>().Count(s => s.name == "Coin"));
             EngineLoop.Run(4f);
-            Assert.Empty(vfx.GetComponentsInChildren<SpriteRenderer>().Where(s => s.name == "Coin"));
+            Assert.DoesNotContain(vfx.GetComponentsInChildren<SpriteRenderer>(), s => s.name == "Coin");
             Assert.True(glow.color.a < 0.05f);
         }
     }
