@@ -12,16 +12,6 @@ namespace UnityEngine
     {
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera { get; set; }
-
-        /// <summary>True when no Canvas sits above this one in the hierarchy.</summary>
-        public bool isRootCanvas
-        {
-            get
-            {
-                var parent = transform.parent;
-                return parent == null || parent.GetComponentInParent<Canvas>() == null;
-            }
-        }
     }
 
     /// <summary>Groups UI elements: alpha, and whether they can be used and hit by raycasts.</summary>

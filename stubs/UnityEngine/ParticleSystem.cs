@@ -8,8 +8,6 @@ namespace UnityEngine
 
         /// <summary>Starts stopped (a system starts only when Play is called).</summary>
         public bool isPlaying => m_Playing && !m_Paused;
-        public bool isPaused => m_Paused;
-        public bool isStopped => !m_Playing && !m_Paused;
         public int particleCount { get; private set; }
 
         public void Play() => Play(true);

@@ -455,12 +455,6 @@ namespace UnityEngine
         public bool freezeRotation { get; set; }
         public RigidbodyType2D bodyType { get; set; } = RigidbodyType2D.Dynamic;
 
-        public bool isKinematic
-        {
-            get => bodyType == RigidbodyType2D.Kinematic;
-            set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
-        }
-
         private float SafeMass => mass > 0f ? mass : 1f;
 
         /// <summary>Force: velocity += force / mass * fixedDeltaTime. Impulse: velocity += force / mass. Dynamic bodies only.</summary>

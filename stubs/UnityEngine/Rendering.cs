@@ -153,19 +153,6 @@ namespace UnityEngine
             set => m_Colors[s_Color] = value;
         }
 
-        public Texture mainTexture
-        {
-            get => GetTexture(s_MainTex);
-            set => SetTexture(s_MainTex, value);
-        }
-
-        /// <summary>The "_MainTex" offset.</summary>
-        public Vector2 mainTextureOffset
-        {
-            get => GetTextureOffset(s_MainTex);
-            set => SetTextureOffset(s_MainTex, value);
-        }
-
         public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
         /// <summary>True when the material holds a value for the property (there is no shader property list).</summary>
         public bool HasProperty(int nameID) =>
