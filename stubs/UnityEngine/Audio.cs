@@ -40,19 +40,6 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>Reads interleaved data starting at frame offsetSamples (zeros past the end).</summary>
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            if (data == null || offsetSamples < 0) return false;
-            int start = offsetSamples * channels;
-            for (int i = 0; i < data.Length; i++)
-            {
-                int k = start + i;
-                data[i] = k < m_Data.Length ? m_Data[k] : 0f;
-            }
-            return true;
-        }
-
         internal float Sample(int frame, int channel)
         {
             if (frame < 0 || frame >= samples) return 0f;
@@ -65,7 +52,6 @@ namespace UnityEngine
     {
         /// <summary>Master volume (1 by default; reset by EngineLoop.Reset).</summary>
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     /// <summary>
@@ -79,14 +65,11 @@ namespace UnityEngine
         private AudioClip m_Clip;
         private float m_Time;
         private bool m_Playing;
-        private bool m_Paused;
         private float m_Volume = 1f;
 
         public bool loop { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float pitch { get; set; } = 1f;
-        public float spatialBlend { get; set; }
-        public bool mute { get; set; }
         public float volume
         {
             get => m_Volume;
@@ -102,7 +85,6 @@ namespace UnityEngine
                 if (ReferenceEquals(value, m_Clip)) return;
                 m_Clip = value;
                 m_Playing = false;
-                m_Paused = false;
                 m_Time = 0f;
             }
         }
@@ -118,7 +100,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isPlaying => m_Playing && !m_Paused && m_Clip != null;
+        public bool isPlaying => m_Playing && m_Clip != null;
 
         /// <summary>Starts from the current play head (so a time set before Play is kept); restarts from 0 when already playing.</summary>
         public void Play()
@@ -134,27 +116,15 @@ namespace UnityEngine
         private void StartPlaying()
         {
             if (m_Clip == null) return;
-            if (m_Playing && !m_Paused) m_Time = 0f;
+            if (m_Playing) m_Time = 0f;
             if (m_Time >= m_Clip.length) m_Time = 0f;
             m_Playing = true;
-            m_Paused = false;
         }
 
         public void Stop()
         {
             m_Playing = false;
-            m_Paused = false;
             m_Time = 0f;
-        }
-
-        public void Pause()
-        {
-            if (m_Playing) m_Paused = true;
-        }
-
-        public void UnPause()
-        {
-            if (m_Playing) m_Paused = false;
         }
 
         /// <summary>Fires and forgets: nothing is kept and isPlaying is not changed; the host hears it through EngineLoop.OneShotPlayed.</summary>
@@ -196,7 +166,7 @@ namespace UnityEngine
         /// <summary>
         /// Magnitude spectrum of the clip's samples at the play head. samples.Length (a power of two,
         /// 64..8192) bins are filled from an FFT of 2 * samples.Length frames of the channel, the
-        /// window applied, each magnitude divided by the window's sum, times volume (0 when muted):
+        /// window applied, each magnitude divided by the window's sum, times volume:
         /// a full-scale sine on a bin reads about 0.5 there. All zeros while not playing.
         /// </summary>
         public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
@@ -209,7 +179,7 @@ namespace UnityEngine
                 return;
             }
             Array.Clear(samples, 0, bins);
-            if (!isPlaying || mute) return;
+            if (!isPlaying) return;
 
             int n = bins * 2;
             var re = new double[n];
@@ -301,7 +271,6 @@ namespace UnityEngine
         static partial void ResetAudio()
         {
             AudioListener.volume = 1f;
-            AudioListener.pause = false;
             OneShotPlayed = null;
         }
     }

@@ -3,8 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     /// <summary>
     /// Looks along its transform's forward; the view covers Screen.width x Screen.height pixels.
     /// Orthographic: orthographicSize is half the view height in world units. Perspective:
@@ -15,13 +13,6 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public int cullingMask { get; set; } = -1;
-
 
         /// <summary>The first enabled camera on an active GameObject tagged "MainCamera" (creation order), or null.</summary>
         public static Camera main
@@ -69,12 +60,5 @@ namespace UnityEngine
 
         public Vector3 ScreenToViewportPoint(Vector3 position) =>
             new Vector3(position.x / Math.Max(1, Screen.width), position.y / Math.Max(1, Screen.height), position.z);
-
-        public Vector3 ViewportToScreenPoint(Vector3 position) =>
-            new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
-
-        public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(ViewportToScreenPoint(position));
-
-        public Vector3 WorldToViewportPoint(Vector3 position) => ScreenToViewportPoint(WorldToScreenPoint(position));
     }
 }

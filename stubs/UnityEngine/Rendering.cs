@@ -87,17 +87,10 @@ namespace UnityEngine
             return s;
         }
 
-        public static void SetGlobalFloat(string name, float value) => SetGlobalFloat(PropertyToID(name), value);
         public static void SetGlobalFloat(int nameID, float value) => s_GlobalFloats[nameID] = value;
         public static float GetGlobalFloat(string name) => GetGlobalFloat(PropertyToID(name));
         public static float GetGlobalFloat(int nameID) => s_GlobalFloats.TryGetValue(nameID, out float v) ? v : 0f;
 
-        public static void SetGlobalInt(string name, int value) => SetGlobalFloat(PropertyToID(name), value);
-        public static void SetGlobalInt(int nameID, int value) => SetGlobalFloat(nameID, value);
-        public static int GetGlobalInt(string name) => (int)GetGlobalFloat(name);
-        public static int GetGlobalInt(int nameID) => (int)GetGlobalFloat(nameID);
-
-        public static void SetGlobalColor(string name, Color value) => SetGlobalColor(PropertyToID(name), value);
         public static void SetGlobalColor(int nameID, Color value) => s_GlobalColors[nameID] = value;
         public static Color GetGlobalColor(string name) => GetGlobalColor(PropertyToID(name));
         public static Color GetGlobalColor(int nameID) => s_GlobalColors.TryGetValue(nameID, out Color c) ? c : Color.clear;
@@ -110,17 +103,14 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Holds float, color, texture and texture-offset properties by id, plus keywords.</summary>
+    /// <summary>Holds float, color and texture-offset properties by id.</summary>
     public class Material : Object
     {
         private static readonly int s_Color = Shader.PropertyToID("_Color");
-        private static readonly int s_MainTex = Shader.PropertyToID("_MainTex");
 
         private Dictionary<int, float> m_Floats = new Dictionary<int, float>();
         private Dictionary<int, Color> m_Colors = new Dictionary<int, Color>();
-        private Dictionary<int, Texture> m_Textures = new Dictionary<int, Texture>();
         private Dictionary<int, Vector2> m_Offsets = new Dictionary<int, Vector2>();
-        private HashSet<string> m_Keywords = new HashSet<string>();
 
         public Shader shader { get; set; }
 
@@ -130,7 +120,7 @@ namespace UnityEngine
             name = "";
         }
 
-        /// <summary>A copy of source's shader, properties and keywords.</summary>
+        /// <summary>A copy of source's shader and properties.</summary>
         public Material(Material source)
         {
             if (source == null) throw new ArgumentNullException(nameof(source));
@@ -138,9 +128,7 @@ namespace UnityEngine
             name = source.name;
             m_Floats = new Dictionary<int, float>(source.m_Floats);
             m_Colors = new Dictionary<int, Color>(source.m_Colors);
-            m_Textures = new Dictionary<int, Texture>(source.m_Textures);
             m_Offsets = new Dictionary<int, Vector2>(source.m_Offsets);
-            m_Keywords = new HashSet<string>(source.m_Keywords);
         }
 
         /// <summary>Instantiate(material) gives an independent copy with the same name.</summary>
@@ -153,39 +141,15 @@ namespace UnityEngine
             set => m_Colors[s_Color] = value;
         }
 
-        public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
-        /// <summary>True when the material holds a value for the property (there is no shader property list).</summary>
-        public bool HasProperty(int nameID) =>
-            m_Floats.ContainsKey(nameID) || m_Colors.ContainsKey(nameID) || m_Textures.ContainsKey(nameID) || m_Offsets.ContainsKey(nameID);
-
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => m_Floats[nameID] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public float GetFloat(int nameID) => m_Floats.TryGetValue(nameID, out float v) ? v : 0f;
 
-        public void SetInt(string name, int value) => SetFloat(name, value);
-        public void SetInt(int nameID, int value) => SetFloat(nameID, value);
-        public int GetInt(string name) => (int)GetFloat(name);
-        public int GetInt(int nameID) => (int)GetFloat(nameID);
-
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
-        public void SetColor(int nameID, Color value) => m_Colors[nameID] = value;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-        public Color GetColor(int nameID) => nameID == s_Color ? color : (m_Colors.TryGetValue(nameID, out Color c) ? c : Color.clear);
-
-        public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-        public void SetTexture(int nameID, Texture value) => m_Textures[nameID] = value;
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-        public Texture GetTexture(int nameID) => m_Textures.TryGetValue(nameID, out Texture t) ? t : null;
-
         public void SetTextureOffset(string name, Vector2 value) => SetTextureOffset(Shader.PropertyToID(name), value);
         public void SetTextureOffset(int nameID, Vector2 value) => m_Offsets[nameID] = value;
         public Vector2 GetTextureOffset(string name) => GetTextureOffset(Shader.PropertyToID(name));
         public Vector2 GetTextureOffset(int nameID) => m_Offsets.TryGetValue(nameID, out Vector2 v) ? v : Vector2.zero;
-
-        public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => m_Keywords.Contains(keyword);
     }
 
     /// <summary>
@@ -266,38 +230,27 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         internal override Material CreateDefaultMaterial() => new Material(Shader.Find("Sprites/Default")) { name = "Sprites-Default" };
 
-        /// <summary>The world AABB of the sprite's local bounds (mirrored by flipX/flipY); a point at the position without a sprite.</summary>
+        /// <summary>The world AABB of the sprite's local bounds; a point at the position without a sprite.</summary>
         public override Bounds bounds
         {
             get
             {
                 if (sprite == null) return new Bounds(transform.position, Vector3.zero);
-                Bounds local = sprite.bounds;
-                Vector3 c = local.center;
-                if (flipX) c.x = -c.x;
-                if (flipY) c.y = -c.y;
-                local.center = c;
-                return WorldBoundsOf(local);
+                return WorldBoundsOf(sprite.bounds);
             }
         }
     }
 
-    /// <summary>Keeps its positions, widths and colours; draws nothing.</summary>
+    /// <summary>Keeps its positions and widths; draws nothing.</summary>
     public class LineRenderer : Renderer
     {
         private List<Vector3> m_Positions = new List<Vector3>();
 
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public bool loop { get; set; }
         public bool useWorldSpace { get; set; } = true;
 
         /// <summary>Growing adds points at the origin, shrinking drops the last ones.</summary>
@@ -324,22 +277,6 @@ namespace UnityEngine
             if (index < 0 || index >= m_Positions.Count)
                 throw new ArgumentOutOfRangeException(nameof(index), "LineRenderer.GetPosition index out of bounds");
             return m_Positions[index];
-        }
-
-        /// <summary>Sets the first positionCount points from the array (as in Unity, the count is not changed).</summary>
-        public void SetPositions(Vector3[] positions)
-        {
-            if (positions == null) return;
-            int n = Math.Min(positions.Length, m_Positions.Count);
-            for (int i = 0; i < n; i++) m_Positions[i] = positions[i];
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            if (positions == null) return 0;
-            int n = Math.Min(positions.Length, m_Positions.Count);
-            for (int i = 0; i < n; i++) positions[i] = m_Positions[i];
-            return n;
         }
     }
 
