@@ -18,7 +18,6 @@ namespace UnityEngine
         internal virtual string GetName() => m_Name;
         internal virtual void SetName(string value) => m_Name = value ?? "";
 
-        public int GetInstanceID() => instanceId;
         public override string ToString() => $"{name} ({GetType().FullName})";
 
         static bool IsNull(Object o) => (object)o == null || o.isDestroyed;
@@ -204,7 +203,6 @@ namespace UnityEngine
         internal override void SetName(string value) { if (gameObject != null) gameObject.name = value; else base.SetName(value); }
 
         public bool CompareTag(string t) => gameObject.CompareTag(t);
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
@@ -250,9 +248,6 @@ namespace UnityEngine
         public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, null);
 
         public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time);
-        public void CancelInvoke() => EngineLoop.CancelInvokes(this, null);
-        public void CancelInvoke(string methodName) => EngineLoop.CancelInvokes(this, methodName);
-        public bool IsInvoking(string methodName) => EngineLoop.HasInvoke(this, methodName);
     }
 
     public class ScriptableObject : Object

@@ -7,49 +7,18 @@ namespace UnityEngine
 {
     public enum ForceMode2D { Force = 0, Impulse = 1 }
 
-    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
-
     public class PhysicsMaterial2D : Object
     {
         public float friction { get; set; } = 0.4f;
         public float bounciness { get; set; }
-
-        public PhysicsMaterial2D() { }
-        public PhysicsMaterial2D(string name) { this.name = name; }
     }
 
-    /// <summary>Which colliders a query reports: triggers only when useTriggers, layers only in layerMask when useLayerMask.</summary>
+    /// <summary>Which colliders a query reports: triggers only when useTriggers.</summary>
     public struct ContactFilter2D
     {
         public bool useTriggers;
-        public bool useLayerMask;
-        public LayerMask layerMask;
 
-        public ContactFilter2D NoFilter()
-        {
-            useTriggers = true;
-            useLayerMask = false;
-            layerMask = -1;
-            return this;
-        }
-
-        public void SetLayerMask(LayerMask layerMask)
-        {
-            this.layerMask = layerMask;
-            useLayerMask = true;
-        }
-
-        public void ClearLayerMask()
-        {
-            useLayerMask = false;
-        }
-
-        internal bool Accepts(Collider2D c)
-        {
-            if (!useTriggers && c.isTrigger) return false;
-            if (useLayerMask && ((int)layerMask & (1 << c.gameObject.layer)) == 0) return false;
-            return true;
-        }
+        internal bool Accepts(Collider2D c) => useTriggers || !c.isTrigger;
     }
 
     /// <summary>
@@ -320,43 +289,6 @@ namespace UnityEngine
             new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) }
         };
 
-        /// <summary>The points of path 0.</summary>
-        public Vector2[] points
-        {
-            get => m_Paths.Count > 0 ? (Vector2[])m_Paths[0].Clone() : new Vector2[0];
-            set
-            {
-                if (m_Paths.Count == 0) m_Paths.Add(null);
-                m_Paths[0] = value != null ? (Vector2[])value.Clone() : new Vector2[0];
-            }
-        }
-
-        public int pathCount
-        {
-            get => m_Paths.Count;
-            set
-            {
-                if (value < 0) value = 0;
-                while (m_Paths.Count > value) m_Paths.RemoveAt(m_Paths.Count - 1);
-                while (m_Paths.Count < value) m_Paths.Add(new Vector2[0]);
-            }
-        }
-
-        public Vector2[] GetPath(int index)
-        {
-            if (index < 0 || index >= m_Paths.Count) throw new ArgumentOutOfRangeException(nameof(index));
-            return (Vector2[])m_Paths[index].Clone();
-        }
-
-        public void SetPath(int index, Vector2[] points)
-        {
-            if (index < 0) throw new ArgumentOutOfRangeException(nameof(index));
-            while (m_Paths.Count <= index) m_Paths.Add(new Vector2[0]);
-            m_Paths[index] = points != null ? (Vector2[])points.Clone() : new Vector2[0];
-        }
-
-        public void SetPath(int index, List<Vector2> points) => SetPath(index, points?.ToArray());
-
         internal override WorldShape2D GetWorldShape()
         {
             var world = new List<Vector2[]>();
@@ -375,11 +307,6 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int AllLayers = -1;
-        public const int DefaultRaycastLayers = -5;
-        public const int IgnoreRaycastLayer = 4;
-
-        /// <summary>Whether queries report trigger colliders (true, as Unity's default).</summary>
-        public static bool queriesHitTriggers { get; set; } = true;
 
         private static IEnumerable<Collider2D> Live(int layerMask)
         {
@@ -387,7 +314,6 @@ namespace UnityEngine
             {
                 if (!c.IsLive) continue;
                 if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (c.isTrigger && !queriesHitTriggers) continue;
                 yield return c;
             }
         }
@@ -399,26 +325,6 @@ namespace UnityEngine
             foreach (Collider2D c in Live(layerMask))
                 if (WorldShape2D.Overlap(circle, c.GetWorldShape())) found.Add(c);
             return found.ToArray();
-        }
-
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = AllLayers)
-        {
-            Collider2D[] all = OverlapCircleAll(point, radius, layerMask);
-            return all.Length > 0 ? all[0] : null;
-        }
-
-        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = AllLayers)
-        {
-            var found = new List<Collider2D>();
-            foreach (Collider2D c in Live(layerMask))
-                if (c.GetWorldShape().Contains(point)) found.Add(c);
-            return found.ToArray();
-        }
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = AllLayers)
-        {
-            Collider2D[] all = OverlapPointAll(point, layerMask);
-            return all.Length > 0 ? all[0] : null;
         }
 
         // Pairs of colliders overlapping at the last trigger check (at least one a trigger).
@@ -442,9 +348,6 @@ namespace UnityEngine
     /// </summary>
     public class Rigidbody2D : Component
     {
-        private bool m_HasMove;
-        private Vector2 m_MoveTarget;
-
         public Vector2 linearVelocity { get; set; }
         /// <summary>Degrees per second around z.</summary>
         public float angularVelocity { get; set; }
@@ -453,14 +356,12 @@ namespace UnityEngine
         public float gravityScale { get; set; } = 1f;
         public float mass { get; set; } = 1f;
         public bool freezeRotation { get; set; }
-        public RigidbodyType2D bodyType { get; set; } = RigidbodyType2D.Dynamic;
 
         private float SafeMass => mass > 0f ? mass : 1f;
 
-        /// <summary>Force: velocity += force / mass * fixedDeltaTime. Impulse: velocity += force / mass. Dynamic bodies only.</summary>
+        /// <summary>Force: velocity += force / mass * fixedDeltaTime. Impulse: velocity += force / mass.</summary>
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
-            if (bodyType != RigidbodyType2D.Dynamic) return;
             float k = mode == ForceMode2D.Impulse ? 1f / SafeMass : Time.fixedDeltaTime / SafeMass;
             linearVelocity += force * k;
         }
@@ -468,40 +369,24 @@ namespace UnityEngine
         /// <summary>Like AddForce, taking the rotational inertia as the mass (plain stand-in); result in degrees per second.</summary>
         public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
         {
-            if (bodyType != RigidbodyType2D.Dynamic || freezeRotation) return;
+            if (freezeRotation) return;
             float k = mode == ForceMode2D.Impulse ? 1f / SafeMass : Time.fixedDeltaTime / SafeMass;
             angularVelocity += torque * k * (float)(180.0 / Math.PI);
         }
 
-        /// <summary>Moves the body to that position in the next fixed step.</summary>
-        public void MovePosition(Vector2 position)
-        {
-            m_MoveTarget = position;
-            m_HasMove = true;
-        }
-
         internal void Step(float dt)
         {
-            if (bodyType == RigidbodyType2D.Static) { m_HasMove = false; return; }
             Transform t = transform;
             Vector3 p = t.position;
-            if (m_HasMove)
-            {
-                m_HasMove = false;
-                t.position = new Vector3(m_MoveTarget.x, m_MoveTarget.y, p.z);
-            }
-            else if (linearVelocity.x != 0f || linearVelocity.y != 0f)
+            if (linearVelocity.x != 0f || linearVelocity.y != 0f)
             {
                 t.position = new Vector3(p.x + linearVelocity.x * dt, p.y + linearVelocity.y * dt, p.z);
             }
             if (!freezeRotation && angularVelocity != 0f)
                 t.rotation = Quaternion.Euler(0f, 0f, angularVelocity * dt) * t.rotation;
 
-            if (bodyType == RigidbodyType2D.Dynamic)
-            {
-                if (linearDamping > 0f) linearVelocity *= 1f / (1f + dt * linearDamping);
-                if (angularDamping > 0f) angularVelocity *= 1f / (1f + dt * angularDamping);
-            }
+            if (linearDamping > 0f) linearVelocity *= 1f / (1f + dt * linearDamping);
+            if (angularDamping > 0f) angularVelocity *= 1f / (1f + dt * angularDamping);
         }
     }
 
@@ -587,7 +472,6 @@ namespace UnityEngine
         static partial void ResetPhysics()
         {
             Physics2D.s_TriggerPairs.Clear();
-            Physics2D.queriesHitTriggers = true;
         }
     }
 }
