@@ -9,7 +9,6 @@ namespace GameCreator.Runtime.Common
         public GameObject Target { get; }
 
         public Args(GameObject target) : this(target, target) { }
-        public Args(Component target) : this(target != null ? target.gameObject : null) { }
         public Args(GameObject self, GameObject target) { Self = self; Target = target; }
     }
 }

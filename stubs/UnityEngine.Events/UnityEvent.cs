@@ -16,7 +16,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { Runtime.Add(call); }
         public void RemoveListener(UnityAction call) { Runtime.RemoveAll(c => c.Equals(call)); }
-        public void RemoveAllListeners() { Runtime.Clear(); }
 
         /// <summary>Host side: wires a listener the way a scene would persist it.</summary>
         public void AddPersistentListener(UnityAction call) { Persistent.Add(call); }
@@ -41,7 +40,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) { Runtime.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { Runtime.RemoveAll(c => c.Equals(call)); }
-        public void RemoveAllListeners() { Runtime.Clear(); }
 
         /// <summary>Host side: wires a listener the way a scene would persist it.</summary>
         public void AddPersistentListener(UnityAction<T0> call) { Persistent.Add(call); }

@@ -38,11 +38,7 @@ namespace UnityEngine
         /// <summary>Component-wise interpolation with t clamped to [0, 1].</summary>
         public static Color Lerp(Color a, Color b, float t)
         {
-            return LerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Color LerpUnclamped(Color a, Color b, float t)
-        {
+            t = Mathf.Clamp01(t);
             return new Color(
                 a.r + (b.r - a.r) * t,
                 a.g + (b.g - a.g) * t,

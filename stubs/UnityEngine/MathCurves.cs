@@ -67,8 +67,6 @@ namespace UnityEngine
             }
         }
 
-        public int length => m_Keys.Length;
-
         /// <summary>
         /// Inserts a key with automatically computed smooth tangents and returns its index,
         /// or -1 when a key already exists at that time.

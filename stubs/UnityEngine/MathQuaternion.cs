@@ -120,16 +120,6 @@ namespace UnityEngine
 
         private static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        /// <summary>Angle in degrees between two rotations.</summary>
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Dot(a, b);
-            if (dot > 1f - DotEpsilon)
-                return 0f;
-            float d = System.Math.Min(System.Math.Abs(dot), 1f);
-            return (float)(System.Math.Acos(d) * 2.0) * Mathf.Rad2Deg;
-        }
-
         /// <summary>Rotation whose forward (Z) axis points along forward and whose up is as close to upwards as possible.</summary>
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {

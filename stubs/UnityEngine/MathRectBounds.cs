@@ -16,8 +16,6 @@ namespace UnityEngine
             m_Height = height;
         }
 
-        public float x { get => m_XMin; set => m_XMin = value; }
-        public float y { get => m_YMin; set => m_YMin = value; }
         public float width { get => m_Width; set => m_Width = value; }
         public float height { get => m_Height; set => m_Height = value; }
 
@@ -26,13 +24,6 @@ namespace UnityEngine
         public float xMax => m_XMin + m_Width;
         public float yMax => m_YMin + m_Height;
 
-        /// <summary>The (x, y) corner.</summary>
-        public Vector2 position
-        {
-            get => new Vector2(m_XMin, m_YMin);
-            set { m_XMin = value.x; m_YMin = value.y; }
-        }
-
         /// <summary>(width, height).</summary>
         public Vector2 size
         {
@@ -40,15 +31,7 @@ namespace UnityEngine
             set { m_Width = value.x; m_Height = value.y; }
         }
 
-        public Vector2 center => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
         public Vector2 min => new Vector2(xMin, yMin);
-        public Vector2 max => new Vector2(xMax, yMax);
-
-        /// <summary>Min edges inclusive, max edges exclusive.</summary>
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
     }
 
     public struct Bounds
@@ -64,9 +47,6 @@ namespace UnityEngine
 
         public Vector3 center { get => m_Center; set => m_Center = value; }
 
-        /// <summary>Half the size.</summary>
-        public Vector3 extents { get => m_Extents; set => m_Extents = value; }
-
         public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
 
         public Vector3 min => m_Center - m_Extents;
@@ -76,15 +56,6 @@ namespace UnityEngine
         {
             m_Extents = (max - min) * 0.5f;
             m_Center = min + m_Extents;
-        }
-
-        /// <summary>Inclusive on all faces.</summary>
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x
-                && point.y >= lo.y && point.y <= hi.y
-                && point.z >= lo.z && point.z <= hi.z;
         }
 
         /// <summary>True when the boxes overlap or touch.</summary>
@@ -100,13 +71,6 @@ namespace UnityEngine
         public void Encapsulate(Vector3 point)
         {
             SetMinMax(Vector3.MinParts(min, point), Vector3.MaxParts(max, point));
-        }
-
-        /// <summary>Grows the box to include the other box.</summary>
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.center - bounds.extents);
-            Encapsulate(bounds.center + bounds.extents);
         }
     }
 }
