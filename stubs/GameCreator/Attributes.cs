@@ -6,54 +6,43 @@ namespace GameCreator.Runtime.Common
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class TitleAttribute : Attribute
     {
-        public string Title { get; }
-        public TitleAttribute(string title) { Title = title; }
+        public TitleAttribute(string title) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class DescriptionAttribute : Attribute
     {
-        public string Description { get; }
-        public DescriptionAttribute(string description) { Description = description; }
+        public DescriptionAttribute(string description) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class CategoryAttribute : Attribute
     {
-        public string Category { get; }
-        public CategoryAttribute(string category) { Category = category; }
+        public CategoryAttribute(string category) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = true)]
     public class ParameterAttribute : Attribute
     {
-        public string Name { get; }
-        public string Description { get; }
-        public ParameterAttribute(string name, string description) { Name = name; Description = description; }
+        public ParameterAttribute(string name, string description) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class KeywordsAttribute : Attribute
     {
-        public string[] Keywords { get; }
-        public KeywordsAttribute(params string[] keywords) { Keywords = keywords; }
+        public KeywordsAttribute(params string[] keywords) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class ImageAttribute : Attribute
     {
-        public Type Image { get; }
-        public ColorTheme.Type Color { get; }
-        public ImageAttribute(Type image, ColorTheme.Type color) { Image = image; Color = color; }
+        public ImageAttribute(Type image, ColorTheme.Type color) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class VersionAttribute : Attribute
     {
-        public int Major { get; }
-        public int Minor { get; }
-        public int Patch { get; }
-        public VersionAttribute(int major, int minor, int patch) { Major = major; Minor = minor; Patch = patch; }
+        public VersionAttribute(int major, int minor, int patch) { }
     }
 
     public static class ColorTheme

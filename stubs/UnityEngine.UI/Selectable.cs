@@ -22,7 +22,7 @@ namespace UnityEngine.UI
         }
 
         /// <summary>Interactable, and no enabled CanvasGroup above turns interaction off.</summary>
-        public virtual bool IsInteractable()
+        internal bool IsInteractable()
         {
             return m_Interactable && CanvasGroup.AllowAll(transform, g => g.interactable);
         }

@@ -354,15 +354,12 @@ namespace UnityEngine
         public float linearDamping { get; set; }
         public float angularDamping { get; set; } = 0.05f;
         public float gravityScale { get; set; } = 1f;
-        public float mass { get; set; } = 1f;
         public bool freezeRotation { get; set; }
 
-        private float SafeMass => mass > 0f ? mass : 1f;
-
-        /// <summary>Force: velocity += force / mass * fixedDeltaTime. Impulse: velocity += force / mass.</summary>
+        /// <summary>Force: velocity += force * fixedDeltaTime. Impulse: velocity += force (unit mass).</summary>
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
-            float k = mode == ForceMode2D.Impulse ? 1f / SafeMass : Time.fixedDeltaTime / SafeMass;
+            float k = mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime;
             linearVelocity += force * k;
         }
 
@@ -370,7 +367,7 @@ namespace UnityEngine
         public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
         {
             if (freezeRotation) return;
-            float k = mode == ForceMode2D.Impulse ? 1f / SafeMass : Time.fixedDeltaTime / SafeMass;
+            float k = mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime;
             angularVelocity += torque * k * (float)(180.0 / Math.PI);
         }
 

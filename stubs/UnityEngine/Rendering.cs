@@ -5,19 +5,11 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
+    public class Texture : Object { }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
+        public Texture2D(int width, int height) { }
     }
 
     /// <summary>A rectangle of a texture. pivot is in pixels of the rect; bounds are local units.</summary>
