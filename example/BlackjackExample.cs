@@ -8,6 +8,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static SceneParts;
 
 // The blackjack tournament: builds the table as a scene holds it, runs the frame loop, turns typed
 // commands into button clicks and prints what the screen shows.
@@ -65,22 +66,6 @@ public static class BlackjackExample
     }
 
     // ---- the scene ----
-
-    static T Add<T>(string name, Transform parent, float x = 0, float y = 0) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        var component = go.AddComponent<T>();
-        if (go.transform is RectTransform rect) rect.anchoredPosition = new Vector2(x, y);
-        return component;
-    }
-
-    static TMP_Text Text(string name, Transform parent, string text = "", float x = 0, float y = 0)
-    {
-        var t = Add<TextMeshProUGUI>(name, parent, x, y);
-        t.text = text;
-        return t;
-    }
 
     static ChipStack Chips(string name, Transform parent, float x, float y)
     {

@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static SceneParts;
 
 // The slots host: builds the slot machine as a scene would hold it, reads a player's commands from
 // standard input, runs frames until the machine is idle and prints what the screen shows.
@@ -97,20 +98,6 @@ public static class SlotsExample
         if (withButtons)
             text.AppendLine($"  spin button: {spinText.text} ({(spinButton.interactable ? "enabled" : "disabled")}) | {autoText.text} | leave {(leaveButton.interactable ? "enabled" : "disabled")}");
         return text.ToString();
-    }
-
-    static T Add<T>(string name, Transform parent) where T : Component
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go.AddComponent<T>();
-    }
-
-    static TMP_Text Text(string name, Transform parent, string text = "")
-    {
-        var t = Add<TextMeshProUGUI>(name, parent);
-        t.text = text;
-        return t;
     }
 
     static Button ButtonWithLabel(string name, Transform parent, out TMP_Text label)
