@@ -123,7 +123,7 @@ namespace UnityEngine
             foreach (var c in components.ToArray())
             {
                 if (c is MonoBehaviour mb) EngineLoop.StopCoroutines(mb, null);
-                if (c.awoken && c.IsEnabledFlag) EngineLoop.SendMessageTo(c, "OnDisable");
+                if (c.awoken && c.IsEnabledFlag) EngineLoop.CallMessage(c, "OnDisable");
             }
         }
 
@@ -187,7 +187,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value = null)
         {
             foreach (var c in components.ToArray())
-                if (!c.isDestroyed) EngineLoop.SendMessageTo(c, methodName, value, true);
+                if (!c.isDestroyed) EngineLoop.CallMessage(c, methodName, value, true);
         }
     }
 
@@ -224,7 +224,7 @@ namespace UnityEngine
                 if (m_Enabled == value) return;
                 m_Enabled = value;
                 if (isDestroyed || !awoken || !gameObject.activeInHierarchy) return;
-                EngineLoop.SendMessageTo(this, value ? "OnEnable" : "OnDisable");
+                EngineLoop.CallMessage(this, value ? "OnEnable" : "OnDisable");
             }
         }
 
