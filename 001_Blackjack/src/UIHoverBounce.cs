@@ -91,15 +91,15 @@ public class UIHoverBounce : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
             return;
         }
 
-        // Bounciness 0 keeps 100% of velocity per 60 Hz frame and 1 keeps 50%, so higher
-        // bounciness damps harder; the default 0.3 keeps 85%.
-        float damping = 1f - (bounciness * 0.5f);
+        // Bounciness 0 keeps 50% of velocity per 60 Hz frame and 1 keeps 90%, so higher
+        // bounciness damps less; the default 0.3 keeps 62%.
+        float damping = 0.5f + (bounciness * 0.4f);
         float springForce = (targetValue - currentValue) * speed;
         // Speed acts as spring stiffness: each frame pulls harder the further the value is from
         // the target.
         velocity += springForce * Time.unscaledDeltaTime;
         // Scaling the exponent by unscaledDeltaTime * 60 makes damping per second the same at any
-        // frame rate; at 30 fps 0.85 is applied as 0.85^2 ≈ 0.72.
+        // frame rate; at 30 fps 0.62 is applied as 0.62^2 ≈ 0.38.
         velocity *= Mathf.Pow(damping, Time.unscaledDeltaTime * 60f);
         // Velocity is added directly, not multiplied by delta time, so the step per frame depends
         // on frame rate.

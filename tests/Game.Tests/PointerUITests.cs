@@ -127,18 +127,58 @@ public class PointerUITests
         var bounce = card.gameObject.AddComponent<UIHoverBounce>();
         Time.timeScale = 0f;
 
-        bounce.OnPointerEnter(null);
-        for (int i = 0; i < 180; i++) EngineLoop.Step();
-        Near(Vector3.one * 1.08f, card.localScale, 0.002f);
-        bounce.OnPointerExit(null);
-        for (int i = 0; i < 180; i++) EngineLoop.Step();
-        Assert.Equal(Vector3.one, card.localScale);
+        // Bounciness 0 gives no overshoot, more bounciness overshoots more, and every value comes to rest on the target.
+        var peaks = new float[3];
+        var bouncinesses = new[] { 0f, 0.3f, 1f };
+        for (int b = 0; b < 3; b++)
+        {
+            EngineLoop.SetField(bounce, "bounciness", bouncinesses[b]);
+            bounce.OnPointerEnter(null);
+            for (int i = 0; i < 300; i++) { EngineLoop.Step(); peaks[b] = Mathf.Max(peaks[b], card.localScale.x); }
+            Assert.Equal(Vector3.one * 1.08f, card.localScale);
+            bounce.OnPointerExit(null);
+            for (int i = 0; i < 300; i++) EngineLoop.Step();
+            Assert.Equal(Vector3.one, card.localScale);
+        }
+        Assert.True(peaks[0] <= 1.08f && peaks[1] > 1.081f && peaks[2] > peaks[1] + 0.01f, string.Join(", ", peaks));
 
         bounce.OnPointerEnter(null);
         for (int i = 0; i < 5; i++) EngineLoop.Step();
         Assert.True(card.localScale.x > 1.01f);
         bounce.enabled = false;
         Assert.Equal(Vector3.one, card.localScale);
+    }
+
+    [Fact]
+    public void ScaleObjectsOnScrollScalesTargetsUniformlyByTheWheelWithinItsRangeAndResetsOnEnable()
+    {
+        EngineLoop.Reset();
+        var zoom = new GameObject("Zoom");
+        zoom.SetActive(false);
+        var map = new GameObject("Map");
+        map.transform.localScale = new Vector3(2f, 3f, 1f);
+        var scaler = zoom.AddComponent<ScaleObjectsOnScroll>();
+        EngineLoop.SetField(scaler, "targetObjects", new[] { null, map });
+        EngineLoop.SetField(scaler, "scaleStep", 2f);
+        EngineLoop.SetField(scaler, "defaultScale", 1.5f);
+        zoom.SetActive(true);
+        Assert.Equal(Vector3.one * 1.5f, map.transform.localScale);
+
+        Input.SetAxis("Mouse ScrollWheel", 0.005f);
+        EngineLoop.Step();
+        Assert.Equal(Vector3.one * 1.5f, map.transform.localScale);
+        Input.SetAxis("Mouse ScrollWheel", 0.5f);
+        EngineLoop.Step();
+        Assert.Equal(Vector3.one * 2.5f, map.transform.localScale);
+        for (int i = 0; i < 8; i++) EngineLoop.Step();
+        Assert.Equal(Vector3.one * 10f, map.transform.localScale);
+        Input.SetAxis("Mouse ScrollWheel", -20f);
+        EngineLoop.Step();
+        Assert.Equal(Vector3.one, map.transform.localScale);
+
+        zoom.SetActive(false);
+        zoom.SetActive(true);
+        Assert.Equal(Vector3.one * 1.5f, map.transform.localScale);
     }
 
     [Fact]
