@@ -340,6 +340,8 @@ namespace SlotMachineMinigame
         {
             if (bigWinText == null) yield break;
 
+            // The banner's message line stays and the counted amount is written under it.
+            string message = bigWinText.text.Split('\n')[0];
             float elapsed = 0f;
             int currentAmount = 0;
 
@@ -350,6 +352,7 @@ namespace SlotMachineMinigame
                 float curveProgress = winCountCurve.Evaluate(progress);
 
                 currentAmount = Mathf.RoundToInt(targetAmount * curveProgress);
+                bigWinText.text = $"{message}\n${currentAmount:N0}";
 
                 yield return null;
             }

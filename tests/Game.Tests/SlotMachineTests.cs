@@ -284,7 +284,7 @@ public class SlotMachineTests
         r.M.OnWin.AddListener(x => events.Add("win " + x));
         r.M.OnBigWin.AddListener(x => events.Add("big " + x));
         r.M.OnJackpot.AddListener(x => events.Add("jackpot " + x));
-        foreach (int pay in new[] { 1, 2, 10 })
+        foreach (int pay in new[] { 1, 2, 200 })
         {
             a.payout5 = pay;
             Click(r.SpinB);
@@ -294,14 +294,20 @@ public class SlotMachineTests
             Assert.Equal("SPIN", spinLabel.text);
             if (pay == 1) { Assert.False(panel.activeSelf); continue; }
             Assert.True(panel.activeSelf);
-            Assert.Equal(pay == 2 ? "BIG WIN!\n$10" : "🎰 JACKPOT! 🎰\n$50", bigText.text);
+            // The amount counts up under the banner's message along the ease-in-out curve over 1.5 s.
+            string banner = pay == 2 ? "BIG WIN!\n$" : "🎰 JACKPOT! 🎰\n$";
+            int Shown() { Assert.StartsWith(banner, bigText.text); return int.Parse(bigText.text.Substring(banner.Length).Replace(",", "")); }
+            Assert.InRange(Shown(), 0, pay);
             Assert.NotEqual(new Vector3(3, 4, 0), shake.localPosition);
             EngineLoop.Run(0.7f);
             Assert.Equal(new Vector3(3, 4, 0), shake.localPosition);
-            EngineLoop.Run(2.5f);
+            Assert.InRange(Shown(), pay * 2, pay * 3);
+            EngineLoop.Run(0.8f);
+            Assert.Equal(pay == 2 ? "BIG WIN!\n$10" : "🎰 JACKPOT! 🎰\n$1,000", bigText.text);
+            EngineLoop.Run(1.7f);
             Assert.False(panel.activeSelf);
         }
-        Assert.Equal(new[] { "win 5", "big 10", "jackpot 50" }, events);
+        Assert.Equal(new[] { "win 5", "big 10", "jackpot 1000" }, events);
         Click(r.Auto);
         EngineLoop.Step();
         Assert.Equal("STOP AUTO", autoLabel.text);
