@@ -28,19 +28,25 @@ public class BlackjackFaultTests
     }
 
     [Fact]
-    public void DoublingASplitHandStakesOnlyThatHand()
+    public void DoublingASplitHandStakesOnlyThatHandAndTheStackCountsEveryStakeOnTheTable()
     {
         var t = Build(chips: 10, bet: 2);
         // Player 8,8; NPCs 20; dealer 10 + 7; split hands draw 3 then double a 10, and 10.
         StackRound(t, 1, Rank.Eight, Rank.Ten, Rank.Ten, Rank.Ten, Rank.Eight, Rank.Ten, Rank.Ten, Rank.Seven,
             Rank.Three, Rank.Ten, Rank.Ten);
+        EngineLoop.Run(2f); // the stack fills chip by chip
+        Assert.Equal(10, Shown(t.PlayerStack));
         Click(t.Split);
+        Assert.Equal(10, Shown(t.PlayerStack));
         Click(t.Double);
         Assert.Equal(4, t.Game.Player.Chips);
+        Assert.Equal(10, Shown(t.PlayerStack));
         Assert.Equal("21 | [18]", t.PlayerScore.text);
         Click(t.Stand);
         RunUntil(() => t.Game.State == TournamentState.Resolving);
         Assert.Equal(12, t.Game.Player.Chips);
+        EngineLoop.Run(1f);
+        Assert.Equal(12, Shown(t.PlayerStack));
     }
 
     [Fact]

@@ -197,6 +197,30 @@ public class BlackjackTests
     }
 
     [Fact]
+    public void DoublingTheMainHandStakesTwiceDealsOneCardEndsTheTurnAndPaysTheDoubledStake()
+    {
+        var t = Build(chips: 10, bet: 2);
+        var g = t.Game;
+        EngineLoop.SetField(g, "_actionDelay", 1f); // turns long enough to watch the stack
+        // Player 5,6; NPCs 20; dealer 10 + 7; the double draws a 10 for 21.
+        StackRound(t, 1, Rank.Five, Rank.Ten, Rank.Ten, Rank.Ten, Rank.Six, Rank.Ten, Rank.Ten, Rank.Seven, Rank.Ten, Rank.Two);
+        EngineLoop.Run(2f); // the stack fills chip by chip
+        Click(t.Double);
+        Assert.Equal(6, g.Player.Chips);
+        Assert.Equal(4, g.Player.CurrentRoundBet);
+        Assert.Equal(new[] { "5♠", "6♠", "10♠" }, Faces(t.PlayerCards));
+        EngineLoop.Run(1f);
+        Assert.Equal(TournamentState.NPCTurns, g.State);
+        Assert.Empty(ShownButtons(t));
+        Assert.Equal(10, Shown(t.PlayerStack));
+        RunUntil(() => g.State == TournamentState.Resolving);
+        Assert.Equal(new[] { "5♠", "6♠", "10♠" }, Faces(t.PlayerCards));
+        Assert.Equal(11, g.Player.Chips); // the stake of 4 back plus the win bonus
+        EngineLoop.Run(1f);
+        Assert.Equal(11, Shown(t.PlayerStack));
+    }
+
+    [Fact]
     public void ATournamentRisesBetsEliminatesEndsAndRestartsFromTheStartButton()
     {
         var t = Build(chips: 3, roundsUntilDouble: 1);

@@ -693,9 +693,11 @@ namespace Blackjack
                 if (_playerChipStack != null)
                 {
                     // Chips shown include the stake still on the table this round, so the stack
-                    // does not shrink when a bet is placed; an eliminated seat always shows zero
+                    // does not shrink when a bet is placed (after a split: a stake per split hand
+                    // and one more per doubled split hand); an eliminated seat always shows zero
                     // whatever its fields hold.
-                    int displayChips = _game.Player.IsEliminated ? 0 : _game.Player.Chips + _game.Player.CurrentRoundBet;
+                    int displayChips = _game.Player.IsEliminated ? 0 : _game.Player.Chips + _game.Player.CurrentRoundBet
+                        * (_game.Player.HasSplit ? 2 + _game.Player.SplitHandDoubled.FindAll(d => d).Count : 1);
                     _playerChipStack.SetCount(displayChips);
                 }
             }
@@ -764,7 +766,8 @@ namespace Blackjack
             {
                 // Same chip rule as the participant display: current chips plus the stake still in
                 // play, zero once eliminated.
-                int displayChips = _game.Player.IsEliminated ? 0 : _game.Player.Chips + _game.Player.CurrentRoundBet;
+                int displayChips = _game.Player.IsEliminated ? 0 : _game.Player.Chips + _game.Player.CurrentRoundBet
+                    * (_game.Player.HasSplit ? 2 + _game.Player.SplitHandDoubled.FindAll(d => d).Count : 1);
                 _playerChipStack.SetCount(displayChips);
             }
 
