@@ -692,13 +692,7 @@ namespace Blackjack
                 }
                 if (_playerChipStack != null)
                 {
-                    // Chips shown include the stake still on the table this round, so the stack
-                    // does not shrink when a bet is placed (after a split: a stake per split hand
-                    // and one more per doubled split hand); an eliminated seat always shows zero
-                    // whatever its fields hold.
-                    int displayChips = _game.Player.IsEliminated ? 0 : _game.Player.Chips + _game.Player.CurrentRoundBet
-                        * (_game.Player.HasSplit ? 2 + _game.Player.SplitHandDoubled.FindAll(d => d).Count : 1);
-                    _playerChipStack.SetCount(displayChips);
+                    _playerChipStack.SetCount(PlayerDisplayChips);
                 }
             }
 
@@ -759,16 +753,19 @@ namespace Blackjack
             }
         }
 
+        // Chips shown include the stake still on the table this round, so the stack does not
+        // shrink when a bet is placed (after a split: a stake per split hand and one more per
+        // doubled split hand); an eliminated seat always shows zero whatever its fields hold.
+        private int PlayerDisplayChips => _game.Player.IsEliminated ? 0 : _game.Player.Chips + _game.Player.CurrentRoundBet
+            * (_game.Player.HasSplit ? 2 + _game.Player.SplitHandDoubled.FindAll(d => d).Count : 1);
+
         private void UpdateChipDisplays()
         {
             // Update player chip stack
             if (_playerChipStack != null)
             {
-                // Same chip rule as the participant display: current chips plus the stake still in
-                // play, zero once eliminated.
-                int displayChips = _game.Player.IsEliminated ? 0 : _game.Player.Chips + _game.Player.CurrentRoundBet
-                    * (_game.Player.HasSplit ? 2 + _game.Player.SplitHandDoubled.FindAll(d => d).Count : 1);
-                _playerChipStack.SetCount(displayChips);
+                // Same chip rule as the participant display.
+                _playerChipStack.SetCount(PlayerDisplayChips);
             }
 
             // Update NPC chip stacks
