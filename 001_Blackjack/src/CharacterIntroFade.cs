@@ -32,7 +32,7 @@ public class CharacterIntroFade : MonoBehaviour
     {
         // On first activation OnEnable has already started the sequence, so this call restarts it.
         // StartIntroSequence stops the earlier run first.
-        if (gameObject.activeInHierarchy)
+        if (gameObject.activeInHierarchy && spriteRenderer != null)
             StartIntroSequence();
     }
 

@@ -45,6 +45,8 @@ public class DamagingArea : MonoBehaviour
                     enemiesInArea.RemoveAt(i);
                     continue;
                 }
+                // An enemy listed once per collider inside takes one hit a tick, at its first entry.
+                if (enemiesInArea.IndexOf(enemy) < i) continue;
 
                 // The first tick happens at once on Start, before the first wait.
                 enemy.TakeDamage(damagePerTick);
@@ -59,8 +61,8 @@ public class DamagingArea : MonoBehaviour
         Enemy enemy = other.GetComponent<Enemy>();
         if (enemy != null)
         {
-            // Enter is not checked for duplicates, so an enemy with two colliders is added, and
-            // damaged, twice per tick.
+            // Enter is not checked for duplicates: an enemy with two colliders is listed twice, so
+            // it stays listed until both have left.
             enemiesInArea.Add(enemy);
         }
     }

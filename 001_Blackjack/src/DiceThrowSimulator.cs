@@ -488,6 +488,7 @@ public class DiceThrowSimulator : MonoBehaviour
         // Destroy the die after scaling down
         if (die != null)
         {
+            Destroy(die.GetComponent<Collider2D>().sharedMaterial); // made for this die alone
             Destroy(die);
         }
         
@@ -570,6 +571,7 @@ public class DiceThrowSimulator : MonoBehaviour
         {
             if (die != null)
             {
+                Destroy(die.GetComponent<Collider2D>().sharedMaterial);
                 Destroy(die);
             }
         }

@@ -15,6 +15,12 @@ public class FadeInAlpha : MonoBehaviour
         material = spriteRenderer.material;
     }
 
+    void OnDestroy()
+    {
+        // The renderer's own material instance goes with it.
+        Destroy(material);
+    }
+
     void OnEnable()
     {
         material.SetFloat("_Alpha", 0f);

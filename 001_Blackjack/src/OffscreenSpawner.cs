@@ -66,14 +66,17 @@ public class OffscreenSpawner : MonoBehaviour
             return exclusionZone.OverlapPoint(spawnable.transform.position);
         }
 
-        // Collider bounds of a disabled collider are empty, so it is enabled just long enough to
-        // read them and then put back as it was.
+        // Collider bounds of a disabled collider, or of one on an inactive object, are empty, so
+        // both are switched on just long enough to read them and then put back as they were.
+        bool wasActive = spawnable.activeSelf;
         bool wasEnabled = col.enabled;
+        spawnable.SetActive(true);
         col.enabled = true;
         // This is an axis-aligned box test, so it can report overlap where the exact shapes do not
         // touch.
         bool overlaps = exclusionZone.bounds.Intersects(col.bounds);
         col.enabled = wasEnabled;
+        spawnable.SetActive(wasActive);
 
         return overlaps;
     }

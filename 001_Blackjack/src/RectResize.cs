@@ -32,7 +32,9 @@ public class RectResize : MonoBehaviour
     private void OnEnable()
     {
         rectTransform.sizeDelta = startSize; // Set the RectTransform to the start size
-        // Each enable starts a fresh pass from startSize.
+        // Each enable starts a fresh pass from startSize; a pass still running from before is
+        // stopped, since disabling only the component does not stop it.
+        StopAllCoroutines();
         StartCoroutine(ResizeRoutine());     // Begin resizing
     }
 

@@ -50,6 +50,14 @@ public class TMPResolutionDropdown : MonoBehaviour
             // resolution change or reload.
             resolutionDropdown.value = currentResolutionIndex;
         }
+        else
+        {
+            // A size not in the list is shown as an extra last entry, so choosing any listed one,
+            // the first too, is a change that applies it.
+            resolutionDropdown.options.Add(new TMP_Dropdown.OptionData(
+                string.Format("{0} x {1}", Screen.width, Screen.height)));
+            resolutionDropdown.value = availableResolutions.Length;
+        }
 
         // Add listener for when dropdown value changes
         resolutionDropdown.onValueChanged.AddListener(ChangeResolution);

@@ -101,9 +101,9 @@ public class UIHoverBounce : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
         // Scaling the exponent by unscaledDeltaTime * 60 makes damping per second the same at any
         // frame rate; at 30 fps 0.62 is applied as 0.62^2 ≈ 0.38.
         velocity *= Mathf.Pow(damping, Time.unscaledDeltaTime * 60f);
-        // Velocity is added directly, not multiplied by delta time, so the step per frame depends
-        // on frame rate.
-        currentValue += velocity;
+        // Velocity is a step per 60 Hz frame, so it is scaled by the frame's length to move at the
+        // same pace at any frame rate.
+        currentValue += velocity * Time.unscaledDeltaTime * 60f;
 
         ApplyValue(currentValue);
 

@@ -195,12 +195,12 @@ namespace UnityEngine
         /// <summary>Live in the physics world: enabled, on an active GameObject, not destroyed.</summary>
         internal bool IsLive => this != null && enabled && gameObject.activeInHierarchy;
 
-        /// <summary>The world AABB of the shape (z: the transform's z, no depth); empty when the collider is disabled.</summary>
+        /// <summary>The world AABB of the shape (z: the transform's z, no depth); empty when the collider is disabled or its object inactive.</summary>
         public Bounds bounds
         {
             get
             {
-                if (!enabled) return new Bounds();
+                if (!IsLive) return new Bounds();
                 GetWorldShape().GetMinMax(out Vector2 mn, out Vector2 mx);
                 float z = transform.position.z;
                 var b = new Bounds();

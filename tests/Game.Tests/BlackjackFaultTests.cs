@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using static BlackjackTests;
 
-// The faults of issue 3, each through the table as the player plays it.
+// The blackjack faults, each through the table or the part of it they are in.
 public class BlackjackFaultTests
 {
     static Hand HandOf(params Rank[] ranks)
@@ -105,5 +105,22 @@ public class BlackjackFaultTests
         Assert.Equal(new[] { 0, 3 }, t.Game.NPCs.Select(n => n.Chips));
         Assert.Equal(new[] { 0, 3 }, t.NpcStacks.Select(Shown));
         Assert.True(t.LoseObject.activeSelf);
+    }
+
+    [Fact]
+    public void DisablingAChipStackMidAnimationFinishesItsFlightsAndFadesLeavingOnlyItsChips()
+    {
+        EngineLoop.Reset();
+        var stack = new GameObject("Stack").AddComponent<ChipStack>();
+        stack.transform.SetParent(new GameObject("Canvas").AddComponent<Canvas>().transform, false);
+        stack.SetCount(5, false);
+        stack.SetCount(2); // the top chip fades out first
+        bool landed = false;
+        stack.AnimateChipsFrom(new Vector2(300, 0), 3, () => landed = true);
+        EngineLoop.Run(0.1f);
+        stack.gameObject.SetActive(false);
+        EngineLoop.Step();
+        Assert.True(landed);
+        Assert.Equal(new[] { "Chip_0", "Chip_1", "Chip_2", "Chip_3" }, stack.transform.Cast<Transform>().Select(c => c.name));
     }
 }

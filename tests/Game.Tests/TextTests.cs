@@ -230,5 +230,14 @@ public class TextTests
         Assert.Equal((2560, 1440, FullScreenMode.FullScreenWindow), (Screen.width, Screen.height, Screen.fullScreenMode));
         Assert.Equal(new[] { "Main" }, loaded);
         Assert.True(dropdown == null);
+
+        // A size not in the list shows as an extra entry, so the first listed one can be chosen.
+        Screen.SetResolution(1366, 768, FullScreenMode.Windowed);
+        dropdown = new GameObject("Resolution").AddComponent<TMP_Dropdown>();
+        dropdown.gameObject.AddComponent<TMPResolutionDropdown>().resolutionDropdown = dropdown;
+        EngineLoop.Step();
+        Assert.Equal((3, "1366 x 768"), (dropdown.value, dropdown.options[dropdown.value].text));
+        dropdown.value = 0;
+        Assert.Equal((1280, 720), (Screen.width, Screen.height));
     }
 }

@@ -878,6 +878,13 @@ namespace Blackjack
                 return RoundOutcome.Blackjack;
             }
 
+            if (dealerBlackjack && !handBlackjack)
+            {
+                // A dealer natural beats any other hand, a 21 of three or more cards too.
+                chipChange = 0; // Already deducted bet
+                return RoundOutcome.Lose;
+            }
+
             if (dealerBusted || handValue > dealerValue)
             {
                 // The stake was taken at betting time, so the change here is the stake back plus

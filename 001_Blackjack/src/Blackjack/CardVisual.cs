@@ -25,7 +25,7 @@ namespace Blackjack
         private Card _card;
         private bool _useSprites;
         private CardSpriteSet _spriteSet;
-        private bool _isShowingFront; // Tracks whether the front is currently shown
+        private bool _isShowingFront; // Tracks whether the front is shown, or a flip to it under way
 
         public Card Card => _card;
 
@@ -195,6 +195,7 @@ namespace Blackjack
                     32f, TextAlignmentOptions.Center);
             }
             _centerText.gameObject.SetActive(true);
+            _centerText.fontSize = 32f;
             _centerText.text = suitText;
             _centerText.color = textColor;
         }
@@ -203,8 +204,7 @@ namespace Blackjack
         {
             if (_centerText == null)
             {
-                // If the back is shown first, the center label is made at 18pt; a later front
-                // reuses it at that size rather than 32pt.
+                // The one center label serves the back at 18pt and the front at 32pt.
                 _centerText = CreateTextElement("Center",
                     new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f),
                     Vector2.zero, new Vector2(50, 50),
@@ -248,8 +248,10 @@ namespace Blackjack
             // Don't trigger animation if already showing front
             if (_isShowingFront) return;
             
-            // The data turns face up at once; the image follows only midway through the flip.
+            // The data turns face up at once; the image follows only midway through the flip. The
+            // flip counts as showing the front, so a second Reveal starts no second flip.
             _card.IsFaceUp = true;
+            _isShowingFront = true;
             StartCoroutine(FlipAnimation());
         }
 

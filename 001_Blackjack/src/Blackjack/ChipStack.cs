@@ -27,6 +27,10 @@ namespace Blackjack
         private List<GameObject> _chipObjects = new List<GameObject>();
         private int _currentCount;
         private Coroutine _currentAnimation;
+        // Chips off _chipObjects still on screen (flying, or fading out) and the flights' onComplete:
+        // a disable stops their coroutines, so OnDisable finishes them.
+        private List<GameObject> _looseChips = new List<GameObject>();
+        private System.Action _flightsComplete;
 
         private void Awake()
         {
@@ -41,6 +45,15 @@ namespace Blackjack
                 _currentAnimation = null;
             }
             StopAllCoroutines();
+            foreach (var chip in _looseChips)
+            {
+                if (chip != null)
+                    Destroy(chip);
+            }
+            _looseChips.Clear();
+            var flightsComplete = _flightsComplete;
+            _flightsComplete = null;
+            flightsComplete?.Invoke();
         }
 
         public void SetCount(int count, bool animate = true)
@@ -131,7 +144,9 @@ namespace Blackjack
                         // The chip leaves the list before it fades, so a new SetCount counts it as
                         // already gone even if its fade is still running.
                         _chipObjects.RemoveAt(i);
+                        _looseChips.Add(chip);
                         yield return StartCoroutine(AnimateChipOut(chip));
+                        _looseChips.Remove(chip);
                     }
                 }
             }
@@ -304,6 +319,8 @@ namespace Blackjack
 
                 flyingChips.Add(chip);
             }
+            _looseChips.AddRange(flyingChips);
+            _flightsComplete += onComplete;
 
             float elapsed = 0f;
             while (elapsed < _flyDuration)
@@ -340,6 +357,8 @@ namespace Blackjack
                 if (chip != null)
                     Destroy(chip);
             }
+            _looseChips.RemoveAll(flyingChips.Contains);
+            _flightsComplete -= onComplete;
 
             onComplete?.Invoke();
         }
@@ -373,6 +392,8 @@ namespace Blackjack
 
                 flyingChips.Add(chip);
             }
+            _looseChips.AddRange(flyingChips);
+            _flightsComplete += onComplete;
 
             float elapsed = 0f;
             while (elapsed < _flyDuration)
@@ -403,6 +424,8 @@ namespace Blackjack
                 if (chip != null)
                     Destroy(chip);
             }
+            _looseChips.RemoveAll(flyingChips.Contains);
+            _flightsComplete -= onComplete;
 
             onComplete?.Invoke();
         }
