@@ -70,7 +70,9 @@ namespace SlotMachineMinigame
             isRevealed = false;
             isHovered = false;
             revealTimer = 0f;
-            transform.localScale = originalScale;
+            // The editor also calls Reset when the component is added, before Awake has taken the
+            // scale.
+            if (originalScale != Vector3.zero) transform.localScale = originalScale;
             
             if (spriteRenderer != null)
             {

@@ -133,6 +133,7 @@ namespace SlotMachineMinigame
         private bool autoSpinEnabled;
         private int freeSpinsRemaining;
         private bool inBonusGame;
+        private float nextAutoSpinTime; // autoSpinDelay after the last spin that ended in auto spin
         private Coroutine autoSpinCoroutine;
         private Coroutine winLineDisplayCoroutine;
         private List<WinResult> currentWins = new List<WinResult>();
@@ -391,6 +392,7 @@ namespace SlotMachineMinigame
             // isSpinning is cleared before the next Spin call below, since Spin returns early
             // while it is set.
             isSpinning = false;
+            if (autoSpinEnabled) nextAutoSpinTime = Time.time + autoSpinDelay;
             SetLeaveButtonInteractable(true);
 
             OnSpinEnded?.Invoke();
@@ -418,9 +420,9 @@ namespace SlotMachineMinigame
         {
             while (autoSpinEnabled)
             {
-                // Polls every 0.1s and spins only when idle, alongside the chaining done at the
-                // end of SpinSequence.
-                if (!isSpinning && PlayerBalanceInternal >= CurrentBet)
+                // Polls every 0.1s and spins only when idle and autoSpinDelay after the last auto
+                // spin, alongside the chaining done at the end of SpinSequence.
+                if (!isSpinning && PlayerBalanceInternal >= CurrentBet && Time.time >= nextAutoSpinTime)
                 {
                     Spin();
                 }
@@ -661,6 +663,8 @@ namespace SlotMachineMinigame
         public void EndBonusGame()
         {
             inBonusGame = false;
+            // The free spin chained while the bonus game blocked spinning goes on now.
+            if (freeSpinsRemaining > 0) Spin();
         }
 
         // ============================================

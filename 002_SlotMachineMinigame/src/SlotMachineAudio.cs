@@ -282,6 +282,7 @@ namespace SlotMachineMinigame
             source.clip = clip;
             source.volume = sfxVolume * volumeMultiplier;
             source.loop = true;
+            source.pitch = 1f; // A pooled source may keep a varied pitch from its last sound
             source.Play();
             return source;
         }

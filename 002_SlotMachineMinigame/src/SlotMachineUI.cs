@@ -52,6 +52,7 @@ namespace SlotMachineMinigame
 
         private Coroutine winCountCoroutine;
         private Coroutine shakeCoroutine;
+        private Coroutine hideBigWinCoroutine;
         private Vector3 originalShakePosition;
 
         /// <summary>
@@ -304,8 +305,9 @@ namespace SlotMachineMinigame
                 bigWinText.text = $"{message}\n${amount:N0}";
             }
 
-            // Auto-hide after delay
-            StartCoroutine(HideBigWinAfterDelay(3f));
+            // Auto-hide after delay, counted from the latest big win
+            if (hideBigWinCoroutine != null) StopCoroutine(hideBigWinCoroutine);
+            hideBigWinCoroutine = StartCoroutine(HideBigWinAfterDelay(3f));
         }
 
         /// <summary>

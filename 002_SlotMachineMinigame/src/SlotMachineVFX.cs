@@ -50,6 +50,7 @@ namespace SlotMachineMinigame
         // State
         private bool isCelebrating = false;
         private float celebrationTimer = 0f;
+        private Coroutine blurFadeCoroutine;
 
         private class FallingCoin
         {
@@ -103,7 +104,8 @@ namespace SlotMachineMinigame
             // Fade in blur overlay effect
             if (reelBlurOverlay != null)
             {
-                StartCoroutine(FadeBlurIn());
+                if (blurFadeCoroutine != null) StopCoroutine(blurFadeCoroutine);
+                blurFadeCoroutine = StartCoroutine(FadeBlurIn());
             }
         }
 
@@ -112,7 +114,8 @@ namespace SlotMachineMinigame
             // Fade out blur overlay effect
             if (reelBlurOverlay != null)
             {
-                StartCoroutine(FadeBlurOut());
+                if (blurFadeCoroutine != null) StopCoroutine(blurFadeCoroutine);
+                blurFadeCoroutine = StartCoroutine(FadeBlurOut());
             }
         }
 
@@ -334,8 +337,7 @@ namespace SlotMachineMinigame
                 yield break;
 
             Color c = reelBlurOverlay.color;
-            // Starts from whatever alpha the overlay has. If FadeBlurIn is still running, both
-            // coroutines adjust alpha in the same frames.
+            // Starts from whatever alpha the overlay has; a fade still running is stopped first.
             while (c.a > 0f)
             {
                 c.a -= Time.deltaTime * blurFadeSpeed;
