@@ -76,10 +76,10 @@ namespace Blackjack
                 if (Cards.Any(c => c.Rank == Rank.Ace) && TrueValue <= 21)
                 {
                     // It's soft if value could be counted with an ace as 11
-                    int hardValue = Cards.Sum(c => c.Value);
+                    int rawValue = Cards.Sum(c => c.Value);
                     // Each reduction cuts one ace to 1, so the hand is soft while fewer aces were
                     // cut than it holds: A, 6 and A, A, 9 are soft, A, 6, 9 is hard.
-                    return hardValue - TrueValue < 10 * Cards.Count(c => c.Rank == Rank.Ace);
+                    return rawValue - TrueValue < 10 * Cards.Count(c => c.Rank == Rank.Ace);
                 }
                 return false;
             }

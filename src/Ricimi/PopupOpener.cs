@@ -39,9 +39,8 @@ namespace Ricimi
 			rt.SetParent(m_canvas.transform, false);
 
 			// Show the popup.
-			var pp = popup.GetComponent<Popup>();
 			// The prefab must carry a Popup component, or this call has nothing to act on.
-			pp.Open();
+			popup.GetComponent<Popup>().Open();
 		}
 	}
 }

@@ -306,10 +306,8 @@ namespace SlotMachineMinigame
 
             spinPosition += currentSpeed * Time.deltaTime;
 
-            float symbolHeight = symbolSpacing;
-
             // Calculate visible range
-            float minY = -(visibleSymbols / 2f + 1f) * symbolHeight;
+            float minY = -(visibleSymbols / 2f + 1f) * symbolSpacing;
 
             foreach (var symbol in activeSymbols)
             {
