@@ -27,7 +27,7 @@ namespace GameCreator.Runtime.Common
         {
             get
             {
-                if ((UnityEngine.Object)instance == null)
+                if (instance == null)
                 {
                     GameObject go = new GameObject(typeof(T).Name);
                     UnityEngine.Object.DontDestroyOnLoad(go);

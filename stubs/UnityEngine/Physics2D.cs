@@ -368,7 +368,7 @@ namespace UnityEngine
         {
             if (freezeRotation) return;
             float k = mode == ForceMode2D.Impulse ? 1f : Time.fixedDeltaTime;
-            angularVelocity += torque * k * (float)(180.0 / Math.PI);
+            angularVelocity += torque * k * Mathf.Rad2Deg;
         }
 
         internal void Step(float dt)
