@@ -4,7 +4,8 @@ using UnityEngine;
 using Xunit;
 using static BlackjackTests;
 
-// The blackjack faults, each through the table or the part of it they are in.
+// Soft hands, split stakes and their sounds, chip stacks and elimination, each through the table or
+// the part of it they are in.
 public class BlackjackFaultTests
 {
     static Hand HandOf(params Rank[] ranks)

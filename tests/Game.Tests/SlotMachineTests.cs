@@ -96,7 +96,7 @@ public class SlotMachineTests
 
     internal static SymbolDefinition[][] Grid(Rig r) => r.Reels.Select(x => x.GetVisibleSymbols()).ToArray();
 
-    // The rule as the issue states it: the first non-wild symbol sets the match, the run counts
+    // The payout rule: the first non-wild symbol sets the match, the run counts
     // from the left, wilds count and multiply the pay by the wild multiplier each.
     static int LineWin(SymbolDefinition[] s, int bet)
     {
