@@ -44,6 +44,7 @@ public class Enemy : MonoBehaviour
     private bool isStealthActive = false;
 
     private float originalSpeed;
+    private const float SlowedSpeedFactor = 0.5f; // Share of originalSpeed kept while slowed
 
     /// <summary>
     /// Read-only view used by towers, projectiles and areas to skip enemies already at zero or
@@ -269,7 +270,7 @@ public class Enemy : MonoBehaviour
 
         yield return new WaitForSeconds(freezeDuration);
 
-        movementSpeed = isSlowed ? originalSpeed * 0.5f : originalSpeed;
+        movementSpeed = isSlowed ? originalSpeed * SlowedSpeedFactor : originalSpeed;
         enemyMaterial.SetFloat("_GradBlend", 0f);
         isFrozen = false;
     }
@@ -279,7 +280,7 @@ public class Enemy : MonoBehaviour
         isSlowed = true;
         AssignMaterialIfNeeded();
         enemyMaterial.SetFloat("_PinchUvAmount", 0.05f);
-        movementSpeed = isFrozen ? 0f : originalSpeed * 0.5f;
+        movementSpeed = isFrozen ? 0f : originalSpeed * SlowedSpeedFactor;
 
         yield return new WaitForSeconds(slowDuration);
 
